@@ -175,6 +175,7 @@ namespace ScannerImage
             // longest run's angle is kept for this side.
             while (nEnd < nMatrixNum - 1)
             {
+                nEnd = nMatrixNum; // the run finders search below nEnd
                 GetSkewAngleFromLeftMatrix(nMatrixFromLeft, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, 2, cx / 2);
                 nStart = nEnd + 1;
                 if (nCaculateNumMatrix[0] < nCalculateNum)
@@ -189,6 +190,7 @@ namespace ScannerImage
             nEnd = 0;
             while (nEnd < nMatrixNum - 1)
             {
+                nEnd = nMatrixNum; // the run finders search below nEnd
                 GetSkewAngleFromRightMatrix(nMatrixFromRight, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cx - 2, cx / 2);
                 nStart = nEnd + 1;
                 if (nCaculateNumMatrix[1] < nCalculateNum)
@@ -204,6 +206,7 @@ namespace ScannerImage
             nEnd = 0;
             while (nEnd < cx - 1)
             {
+                nEnd = cx; // the run finders search below nEnd
                 GetSkewAngleFromBottomMatrix(nMatrixFromBottom, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cy - 3, cy / 2);
                 nStart = nEnd + 1;
                 if (nCaculateNumMatrix[3] < nCalculateNum)

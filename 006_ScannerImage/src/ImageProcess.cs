@@ -166,8 +166,6 @@ namespace ScannerImage
         private static extern int GetPrivateProfileString(string section, string key, string def, System.Text.StringBuilder retVal, int size, string filePath);
         [DllImport("PhotoRefresh.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int RefreshPhoto(BITMAPINFOHEADER pBitmapInfoHeader, IntPtr pData);
-        [DllImport("MultiCrop.dll", CallingConvention = CallingConvention.StdCall)]
-        public static extern int MultiCropRect(BITMAPINFOHEADER pBitmapInfoHeader, IntPtr pData, IntPtr ptrRect);
 
         public ImageProcess()
         {

@@ -912,5 +912,277 @@ namespace ScannerImage
                 };
             }
         }
+
+        public unsafe Bitmap CaculateCropPosColorWithFilter7(Bitmap bmp,
+                                                     int nthreshold,
+                                                     ref int topmost,
+                                                     ref int bottommost,
+                                                     ref int leftmost,
+                                                     ref int rightmost)
+        {
+            int w = bmp.Width;
+            int h = bmp.Height;
+            int nSquareThreshold = nthreshold;
+            int nMaxLeftPix = 0, nMaxTopPix = 0;
+
+            BitmapData inputData =
+                bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height),
+                                            ImageLockMode.ReadOnly,
+                                            PixelFormat.Format24bppRgb);
+            IntPtr input = inputData.Scan0;
+            unsafe
+            {
+                byte* pdata = (byte*)input.ToPointer();
+
+                Func<int, bool> IsRowBackground = (r) =>
+                {
+                    int nIsHighContrast = 0;
+                    for (int c = 0; c < w; c++)
+                    {
+                        // nMaxLeftPix is updated on every pixel here, so a row that is all
+                        // background leaves it at w - 1 instead of keeping an earlier value.
+                        nMaxLeftPix = c;
+                        if (pdata[c * 3 + ((r) * inputData.Stride)] > 200)
+                        {
+                            nMaxLeftPix = c;
+                            return false;
+                        }
+                        else if (pdata[c * 3 + ((r) * inputData.Stride)] > nthreshold)
+                        {
+                            nIsHighContrast++;
+                        }
+                        else
+                        {
+                            if (pdata[c * 3 + ((r) * inputData.Stride)] - pdata[c * 3 + ((r - 1) * inputData.Stride)] > nthreshold
+                                || pdata[c * 3 + ((r - 1) * inputData.Stride)] - pdata[c * 3 + ((r) * inputData.Stride)] > nthreshold)
+                            {
+                                nIsHighContrast += 2;
+                            }
+                        }
+
+                        if (nIsHighContrast > 3)
+                        {
+                            nMaxLeftPix = c;
+                            return false;
+                        }
+                    }
+                    return true;
+                };
+
+                Func<int, bool> IsColBackground = (c) =>
+                {
+                    int nIsHighContrast = 0;
+                    for (int r = 0; r < h; r++)
+                    {
+                        nMaxTopPix = r;
+                        if (pdata[c * 3 + ((r) * inputData.Stride)] > 200)
+                        {
+                            nMaxTopPix = r;
+                            return false;
+                        }
+                        else if (pdata[c * 3 + ((r) * inputData.Stride)] > nthreshold)
+                        {
+                            nIsHighContrast++;
+                        }
+                        else
+                        {
+                            if (pdata[c * 3 + ((r) * inputData.Stride)] - pdata[(c - 1) * 3 + ((r) * inputData.Stride)] > nthreshold
+                                || pdata[(c - 1) * 3 + ((r) * inputData.Stride)] - pdata[c * 3 + ((r) * inputData.Stride)] > nthreshold)
+                            {
+                                nIsHighContrast += 2;
+                            }
+                        }
+
+                        if (nIsHighContrast > 3)
+                        {
+                            nMaxTopPix = r;
+                            return false;
+                        }
+                    }
+                    return true;
+                };
+                topmost = 0;
+                bottommost = bmp.Height - 1;
+
+                // A single row that does not look like background is not trusted on its own. The
+                // scan stops only if rows +2, +4, +6 and +8 also fail, so specks and dust lines
+                // are skipped. Because topmost moves only on background rows, it stays on the last
+                // one found. Near the bottom, row + 8 can reach past h - 1.
+                for (int row = 1; row < h - 1; row++)
+                {
+                    if (!IsRowBackground(row))
+                    {
+                        g_cTop.nX = nMaxLeftPix;
+                        // g_cTop.nX takes the column from the first non-background row, even when
+                        // the confirming checks then let the scan continue.
+                        if (!IsRowBackground(row + 2) &&
+                            !IsRowBackground(row + 4) &&
+                            !IsRowBackground(row + 6) &&
+                            !IsRowBackground(row + 8))
+                        {
+                            break;
+                        }
+                    }
+                    else
+                        topmost = row;
+                }
+
+                g_cTop.nY = topmost;
+
+                // Mirrors the top scan. row - 8 can fall below 1 when the page runs close to the
+                // top.
+                for (int row = h - 1; row >= 1; row--)
+                {
+                    if (!IsRowBackground(row))
+                    {
+                        g_cBottom.nX = nMaxLeftPix;
+                        if (!IsRowBackground(row - 2) &&
+                            !IsRowBackground(row - 4) &&
+                            !IsRowBackground(row - 6) &&
+                            !IsRowBackground(row - 8))
+                        {
+                            break;
+                        }
+                    }
+                    else
+                        bottommost = row;
+                }
+
+                g_cBottom.nY = bottommost;
+
+                leftmost = 0;
+                rightmost = bmp.Width - 1;
+
+                for (int col = 1; col < w - 1; col++)
+                {
+                    if (!IsColBackground(col))
+                    {
+                        g_cLeft.nY = nMaxTopPix;
+                        if (!IsColBackground(col + 2) &&
+                            !IsColBackground(col + 4) &&
+                            !IsColBackground(col + 6) &&
+                            !IsColBackground(col + 8))
+                        {
+                            break;
+                        }
+                    }
+                    else
+                        leftmost = col;
+                }
+
+                g_cLeft.nX = leftmost;
+
+                for (int col = w - 1; col >= 1; col--)
+                {
+                    if (!IsColBackground(col))
+                    {
+                        g_cRight.nY = nMaxTopPix;
+                        if (!IsColBackground(col - 2) &&
+                            !IsColBackground(col - 4) &&
+                            !IsColBackground(col - 6) &&
+                            !IsColBackground(col - 8))
+                        {
+                            break;
+                        }
+                    }
+                    else
+                        rightmost = col;
+                }
+
+                g_cRight.nX = rightmost;
+
+                if (leftmost > w / 2 && rightmost - leftmost < 8)
+                    leftmost = 0;
+                if (rightmost < w / 2 && rightmost - leftmost < 8)
+                    rightmost = w;
+
+            }
+
+            bmp.UnlockBits(inputData);
+            return bmp;
+        }
+
+		/// <summary>
+		/// Fills three 256-entry blocks of nGammaTable at offsets 0, 256 and 512 with identical
+		/// data, so the array needs at least 768 entries. Brightness is shifted by -10 and contrast
+		/// by +5 before clamping to ±127.
+		/// </summary>
+		public void GetGammaTable(ref uint[] nGammaTable, int contrast, int brightness, double gamma)
+		{
+			byte[] gammaArray;
+			gammaArray = CreateFullRangeGammaArray(gamma);
+
+			//  Generate lookup table
+			ushort[] lut = new ushort[NS_LANGUAGE_LATIN];  // lookup table for UInt16 color value
+
+			brightness -= 10;
+			contrast += 5;
+
+			if (brightness < -127) brightness = -127;
+			if (brightness > 127) brightness = 127;
+
+			if (contrast < -127) contrast = -127;
+			if (contrast > 127) contrast = 127;
+
+            double pixel = Math.Pow((127.0 + contrast) / 127.0, 2);
+
+			double value = 0;
+
+			//Calculate new color values with both brightness and contrast
+			for (int i = 0; i < gammaArray.Length; i++)
+			{
+				value = ((((gammaArray[i] + brightness) / 255.0 - 0.5) * pixel + 0.5) * 65535.0);
+
+				if (value > 65535) value = 65535;
+				else if (value < 0) value = 0;
+
+				lut[i] = (ushort)value;
+			}
+
+			for (int j = 0; j < NS_LANGUAGE_LATIN; j++)
+			{
+				if (j != 255)
+				{
+					// Each entry packs the 16-bit value for j in the low half and j+1 in the high
+					// half. The last entry repeats its own value, because there is no j+1.
+					nGammaTable[j] = (uint)(lut[j] + (lut[j + 1] << 16));
+					nGammaTable[j + NS_LANGUAGE_LATIN] = (uint)(lut[j] + (lut[j + 1] << 16));
+					nGammaTable[j + NS_LANGUAGE_GREEK] = (uint)(lut[j] + (lut[j + 1] << 16));
+				}
+				else
+				{ // 마지막값은 ...다음값이 없으니까...쩝..
+					nGammaTable[j] = (uint)(lut[j] + (lut[j] << 16));
+					nGammaTable[j + NS_LANGUAGE_LATIN] = (uint)(lut[j] + (lut[j] << 16));
+					nGammaTable[j + NS_LANGUAGE_GREEK] = (uint)(lut[j] + (lut[j] << 16));
+				}
+			}
+		}
+
+		private byte[] CreateFullRangeGammaArray(double color)
+		{
+			byte[] gammaArray;
+			byte shadowValue = 0;
+			byte highlightValue = 255;
+
+			//Initialize gamma array
+			byte[] pixels = new byte[NS_LANGUAGE_LATIN];
+			int i;
+			for (i = 0; i < NS_LANGUAGE_LATIN; i++)
+			{
+				// With shadowValue 0 and highlightValue 255, this stretch is the identity. It only
+				// matters if those bounds change.
+				if (i < shadowValue) pixels[i] = 0;
+				else if (i > highlightValue) pixels[i] = 255;
+				else pixels[i] = (byte)(((i - shadowValue) / (double)(highlightValue - shadowValue)) * 255);
+			}
+
+			gammaArray = new byte[NS_LANGUAGE_LATIN];
+			for (i = 0; i < pixels.Length; i++)
+			{
+				gammaArray[i] = (byte)(Math.Min(255, (int)((255.0 * Math.Pow(pixels[i] / 255.0, 1.0 / color)) + 0.5)));
+			}
+
+			return gammaArray;
+		}
     }
 }

@@ -1099,5 +1099,78 @@ namespace ScannerImage
             return bmp;
         }
         #endregion
+
+        /// <summary>
+        /// Returns a copy scaled so that the short side is 640 pixels, after skipping 4 columns on
+        /// the left and 8 rows at the bottom. Images too small for that are copied at full size.
+        /// For example, 2480x3508 becomes 640 x (3500*640/2476) = 640x904.
+        /// </summary>
+        public Bitmap CreateSmallImage(Bitmap bmp)
+        {
+            try
+            {
+                int newWidth = 640;
+                int newHeight = 640;
+
+                if (bmp.Width - 4 < newWidth || bmp.Height - 8 < newHeight)
+                {
+                    Bitmap plainBmp = new Bitmap(bmp);
+                    return plainBmp;
+                }
+
+                if (bmp.Width > bmp.Height)
+                {
+                    newWidth = (bmp.Width - 4) * newHeight / (bmp.Height - 8);
+                }
+                else if (bmp.Width < bmp.Height)
+                {
+                    // A square image falls through both branches and becomes 640x640.
+                    newHeight = (bmp.Height - 8) * newWidth / (bmp.Width - 4);
+                }
+
+                Bitmap newBmp = new Bitmap(newWidth, newHeight, PixelFormat.Format24bppRgb);
+                using (Graphics g = Graphics.FromImage(newBmp))
+                {
+                    g.DrawImage(bmp, new Rectangle(0, 0, newWidth, newHeight), new Rectangle(4, 0, bmp.Width - 4, bmp.Height - 8), GraphicsUnit.Pixel);
+                }
+
+                return newBmp;
+            }
+            catch (OutOfMemoryException ee)
+            {
+                System.Diagnostics.Debug.WriteLine(ee.ToString());
+                // On out-of-memory the input itself is returned, so the caller may end up
+                // disposing the same object twice.
+                return bmp;
+            }
+        }
+
+        public EncoderParameters GetEncoderParameters()
+        {
+            EncoderParameters myEncoderParameters = new EncoderParameters();
+            // Sets a single color-depth parameter of 8 bits per pixel.
+            EncoderParameter myColorDepthParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (byte)8);
+            myEncoderParameters.Param[0] = myColorDepthParameter;
+
+            return myEncoderParameters;
+        }
+
+        public ImageCodecInfo GetPngCodecInfo()
+        {
+            ImageCodecInfo[] myEncoders = ImageCodecInfo.GetImageEncoders();
+            ImageCodecInfo png = null;
+
+            foreach (var myEncoder in myEncoders)
+            {
+                // Returns null when no PNG encoder is installed.
+                if (myEncoder.FormatID == ImageFormat.Png.Guid)
+                {
+                    png = myEncoder;
+                    break;
+                }
+            }
+
+            return png;
+        }
     }
 }
