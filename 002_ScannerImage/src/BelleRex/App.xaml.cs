@@ -42,9 +42,9 @@ namespace BelleRex
         {
             ShareVars.m_nArgsCount = e.Args.Count();
 
-            // Any arguments at all are taken as three paths; fewer than three throws
-            // IndexOutOfRangeException.
-            if (ShareVars.m_nArgsCount != 0)
+            // Only three arguments are taken as the three paths; any other count is left for
+            // Window_Loaded to report.
+            if (ShareVars.m_nArgsCount == 3)
             {
                 ShareVars.m_strProcIniDst = e.Args[0];
                 ShareVars.m_strProcPath = e.Args[1];

@@ -180,12 +180,12 @@ namespace BelleRex
             m_Proc_Thread = new Thread(new ThreadStart(ImgProcessScanFile));
             m_Proc_Thread.Start();
            
-            // Spins until the worker thread reports alive, so Window_Loaded does not return before
-            // processing has started.
+            // Spins until the worker thread has started, so Window_Loaded does not return before
+            // processing has started; a worker that has already ended counts as started.
             do
             {
 
-            }while(m_Proc_Thread.IsAlive != true);
+            }while((m_Proc_Thread.ThreadState & System.Threading.ThreadState.Unstarted) != 0);
 
         }
         /// <summary>
@@ -194,7 +194,7 @@ namespace BelleRex
         /// </summary>
         void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (m_Proc_Thread.IsAlive == true)
+            if (m_Proc_Thread != null && m_Proc_Thread.IsAlive == true)
             {
                 m_Proc_Thread.Abort();
             }
