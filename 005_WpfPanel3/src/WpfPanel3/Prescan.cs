@@ -1,4 +1,3 @@
-using System.ServiceProcess;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls.Primitives;
@@ -8,20 +7,12 @@ using System.Windows.Threading;
 using System.Runtime;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
-using DAP;
 using DAP.Adorners;
-using DAP.ScanSize;
 using System.Windows.Interop;
 using System.Management;
-using TWAINWorkingGroup;
 using System.Net.Cache;
-using System.ServiceModel.Configuration;
 using System.Diagnostics.Eventing.Reader;
-using DAPBarCode;
-using DAP.ScanOption;
 using System.Drawing.Printing;
-using DAP.OCR;
-using Xceed.Wpf.Toolkit.PropertyGrid;
 using System.Windows.Markup;
 
 namespace WpfPanel3

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.ServiceProcess;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.IO;
@@ -16,13 +15,10 @@ using System.Windows.Threading;
 using System.Runtime;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
-using DAP;
 using DAP.Adorners;
-using DAP.ScanSize;
 using System.Windows.Interop;
 using System.Management;
 using System.Windows.Documents;
-using System.ServiceModel.Configuration;
 using System.Net.Cache;
 using WpfPanel3;
 

@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace WpfPanel3
+{
+    /// <summary>
+    /// The scan panel's start: opens mainwindow.xaml, which reads Rentelix.ini beside the exe.
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
