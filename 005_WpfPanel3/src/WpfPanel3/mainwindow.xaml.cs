@@ -2440,7 +2440,7 @@ namespace WpfPanel3
             {
                 Debug.WriteLine(ex.ToString());
                 Thread.Sleep(1000);
-                this.Close();
+                Dispatcher.BeginInvoke(new Action(Close));
             }
             catch (System.Exception ex)
             {
