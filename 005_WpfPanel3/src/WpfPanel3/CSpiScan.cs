@@ -1047,12 +1047,12 @@ namespace WpfPanel3
             // cropping
             CScanSize ProCrop = new CScanSize(scantask.nScanDPI, Prescan.scanUI.m_nRentelixIni_PreScanWidth, Prescan.scanUI.m_nRentelixIni_PreScanHeight, iXmax, iYmax);
 
-            // Full pre-scan area at the scan DPI. nScanDPI / 100 is integer division, so 250 dpi
-            // scales by 2, and the product is rounded down to a multiple of 8. Example: width 850
-            // at 300 dpi gives 2550, then 2544. The flatbed Auto check below treats an area equal
+            // Full pre-scan area at the scan DPI, multiplied before the division by 100 so 250 dpi
+            // scales by 2.5, and rounded down to a multiple of 8. Example: width 850 at 300 dpi
+            // gives 2550, then 2544. The flatbed Auto check below treats an area equal
             // to this as "no selection".
-            CropRect.Width = Prescan.scanUI.m_nRentelixIni_PreScanWidth * (scantask.nScanDPI / 100) / 8 * 8;
-            CropRect.Height = Prescan.scanUI.m_nRentelixIni_PreScanHeight * (scantask.nScanDPI / 100) / 8 * 8;
+            CropRect.Width = Prescan.scanUI.m_nRentelixIni_PreScanWidth * scantask.nScanDPI / 100 / 8 * 8;
+            CropRect.Height = Prescan.scanUI.m_nRentelixIni_PreScanHeight * scantask.nScanDPI / 100 / 8 * 8;
 
                 scantask.nScanArea_x1 = 0;
                 scantask.nScanArea_y1 = 0;
@@ -1064,16 +1064,16 @@ namespace WpfPanel3
                 if (Prescan.previewUI != null)
                 {
                     Rect rectCrop = Prescan.previewUI.GetCropRegion();//pack of x,y,width,height
-                    // Preview coordinates scale by 2 × (nScanDPI / 100), and the int cast drops
+                    // Preview coordinates scale by 2 × nScanDPI / 100, and the int cast drops
                     // the fraction of the preview value first. Only width and height are rounded
                     // to 8; the origin is not. Example at 300 dpi: Left 10 and Width 100 give x1
                     // 60 and x2 660.
-                    int srcUIW= (int)rectCrop.Width * 2 * (scantask.nScanDPI / 100) / 8 * 8;
-                    int srcUIH= (int)rectCrop.Height * 2 * (scantask.nScanDPI / 100) / 8 * 8;
+                    int srcUIW= (int)rectCrop.Width * 2 * scantask.nScanDPI / 100 / 8 * 8;
+                    int srcUIH= (int)rectCrop.Height * 2 * scantask.nScanDPI / 100 / 8 * 8;
 
                     // set scan area
-                    scantask.nScanArea_x1 = (int)rectCrop.Left * 2 * (scantask.nScanDPI / 100);
-                    scantask.nScanArea_y1 = (int)rectCrop.Top * 2 * (scantask.nScanDPI / 100);
+                    scantask.nScanArea_x1 = (int)rectCrop.Left * 2 * scantask.nScanDPI / 100;
+                    scantask.nScanArea_y1 = (int)rectCrop.Top * 2 * scantask.nScanDPI / 100;
                     scantask.nScanArea_x2 = scantask.nScanArea_x1 + srcUIW;
                     scantask.nScanArea_y2 = scantask.nScanArea_y1 + srcUIH;
                     // No selection in the preview means the whole pre-scan area is scanned.
@@ -1128,8 +1128,8 @@ namespace WpfPanel3
                 scantask.nScanArea_y1 = 0;
                 // Unlike the flatbed path, the doubled width is multiplied before the int cast.
                 // The result is rounded down to a multiple of 8.
-                scantask.nScanArea_x2 = (int)(cutsize.Width * 2 * (scantask.nScanDPI / 100)) / 8 * 8;
-                scantask.nScanArea_y2 = (int)(cutsize.Height * 2 * (scantask.nScanDPI / 100)) / 8 * 8;
+                scantask.nScanArea_x2 = (int)(cutsize.Width * 2 * scantask.nScanDPI / 100) / 8 * 8;
+                scantask.nScanArea_y2 = (int)(cutsize.Height * 2 * scantask.nScanDPI / 100) / 8 * 8;
             }
 
             // Auto crop
