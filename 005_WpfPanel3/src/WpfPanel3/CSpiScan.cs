@@ -241,13 +241,13 @@ namespace WpfPanel3
                             m_bPreviewScan = false;
                             // image quantization 
                             int nBitType = 2; // Color
-                            // These labels pick the preview's bit type; a label that matches none
-                            // keeps 2.
-                            if (Prescan.scanUI.m_strScanUI_ScanMode[Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode] == "Color")
+                            // These labels pick the preview's bit type; a label that matches none,
+                            // or none listed for the mode (multi-colour, 3), keeps 2.
+                            if (Prescan.scanUI.m_strScanUI_ScanMode.ElementAtOrDefault(Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode) == "Color")
                                 nBitType = (int)UIImageBitType.ImgColor;
-                            if (Prescan.scanUI.m_strScanUI_ScanMode[Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode] == "Gray")
+                            if (Prescan.scanUI.m_strScanUI_ScanMode.ElementAtOrDefault(Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode) == "Gray")
                                 nBitType = (int)UIImageBitType.ImgGray;
-                            if (Prescan.scanUI.m_strScanUI_ScanMode[Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode] == "B&W")
+                            if (Prescan.scanUI.m_strScanUI_ScanMode.ElementAtOrDefault(Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode) == "B&W")
                                 nBitType = (int)UIImageBitType.ImgBlackWhite;
 
                             // show preview image
