@@ -149,6 +149,11 @@ namespace BtnMgr
 
             CScanGlobal.mainWindow = this;
 
+            //--- Help ---
+            GetPrivateProfileString("Info", "Help", "", strBuilder, 255, m_strBtnMgrIni);
+            m_strHelp = strBuilder.ToString();
+            Debug.WriteLine("Help: " + m_strHelp);
+
             // The language must load before any FindResource call below, including the tray menu
             // text.
             LoadLanguage();
@@ -178,11 +183,6 @@ namespace BtnMgr
             Debug.WriteLine("Settings: " + m_strSettings);
 
             m_strSettingsExe = m_strAppPath + m_strSettings;
-
-            //--- Help ---
-            GetPrivateProfileString("Info", "Help", "", strBuilder, 255, m_strBtnMgrIni);
-            m_strHelp = strBuilder.ToString();
-            Debug.WriteLine("Help: " + m_strHelp);
 
             //--- Get BelleRex ---
             GetPrivateProfileString("Info", "BelleRex", "", strBuilder, 255, m_strBtnMgrIni);
@@ -866,7 +866,7 @@ namespace BtnMgr
                 this.Resources.MergedDictionaries.Add(resDict);
 
                 //--- Help File ---
-                m_strHelp = m_strAppPath + m_strHelp + "_" + strLanguage + ".pdf";
+                m_strHelp = m_strHelp + "_" + strLanguage + ".pdf";
 
                 return;
             }
@@ -887,7 +887,7 @@ namespace BtnMgr
                 this.Resources.MergedDictionaries.Add(resDict);
 
                 //--- Help File ---
-                m_strHelp = m_strAppPath + m_strHelp + "_" + "en" + ".pdf";
+                m_strHelp = m_strHelp + "_" + "en" + ".pdf";
             }
         }
 
@@ -976,6 +976,7 @@ namespace BtnMgr
             this.notifyIcon.Dispose();
             this.Close();
         }
+
         #endregion
 
         #region "Common Custom Functions"
