@@ -1603,6 +1603,7 @@ namespace BtnMgr
                     bitmapAlart.BeginInit();
                     bitmapAlart.UriSource = new Uri("/BtnMgr;component/Resources/alart_icon_24x24px.png", UriKind.Relative);
                     bitmapAlart.EndInit();
+                    Image_Alart.Source = bitmapAlart;
 
                     GetPrivateProfileString("ScanTo", "Folder_Title", "", strBuilder, 255, strButtonIni);
                     strValue = strBuilder.ToString();
