@@ -392,6 +392,10 @@ namespace BtnMgr
             mi1.Text = (string)FindResource("Str_Exit");
             mi1.Click += new EventHandler(notifyIconMenuItem_Click);
             cm.MenuItems.Add(mi1);
+            System.Windows.Forms.MenuItem mi2 = new System.Windows.Forms.MenuItem();
+            mi2.Text = (string)FindResource("Str_Information");
+            mi2.Click += new EventHandler(notifyIconMenuItemInformation_Click);
+            cm.MenuItems.Add(mi2);
             this.notifyIcon.ContextMenu = cm;
             this.notifyIcon.Visible = true;
 
@@ -977,6 +981,34 @@ namespace BtnMgr
             this.Close();
         }
 
+        /// <summary>
+        /// Opens the device information beside the main window. Like Exit it waits while a scan
+        /// window is open; an open info window is brought forward instead of a second one.
+        /// </summary>
+        void notifyIconMenuItemInformation_Click(object sender, EventArgs e)
+        {
+            if (CScanGlobal.scanWindow != null)
+            {
+                CScanGlobal.scanWindow.Activate();
+                return;
+            }
+
+            if (CScanGlobal.infoWindow != null)
+            {
+                CScanGlobal.infoWindow.Activate();
+                return;
+            }
+
+            InfoWindow dlg = new InfoWindow(this.Left, this.Top, this.Width, this.Height, m_strBtnMgrIni, m_strBtnMgrIni_InUsersAppDataLocalModel);
+            try
+            {
+                dlg.Show();
+            }
+            catch (InvalidOperationException)
+            {
+                // InfoWindow closes itself in its constructor when the scanner is not found.
+            }
+        }
         #endregion
 
         #region "Common Custom Functions"
