@@ -805,13 +805,13 @@ namespace BtnMgr
                     {
                         m_nBrightness = CScanGlobal.m_nFlatbedTextBrightness;
                         m_nContrast = CScanGlobal.m_nFlatbedTextContrast;
-                        m_dbGamma = CScanGlobal.m_dbTextGamma;
+                        m_dbGamma = CScanGlobal.m_dbFlatbedTextGamma;
                     }
                     else
                     {
                         m_nBrightness = CScanGlobal.m_nFlatbedPhotoBrightness;
                         m_nContrast = CScanGlobal.m_nFlatbedPhotoContrast;
-                        m_dbGamma = CScanGlobal.m_dbPhotoGamma;
+                        m_dbGamma = CScanGlobal.m_dbFlatbedPhotoGamma;
                     }
 
                     if (m_nBrightness < -127)
