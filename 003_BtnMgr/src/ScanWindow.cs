@@ -149,6 +149,10 @@ namespace BtnMgr
 
         private void ShowScanningStatus(int nStatus)
         {
+            // A status after the pass has ended changes nothing.
+            if (m_bScanning == false)
+                return;
+
             string strMessage = (string)FindResource(GetStatusMessageKey(nStatus));
 
             if (nStatus == (int)WIAScanner.SCANSTATUSDEFINE.SCAN_STATUS_ONESHEET_COMPLETED)
