@@ -149,6 +149,11 @@ namespace BtnMgr
 
             CScanGlobal.mainWindow = this;
 
+            //--- Help ---
+            GetPrivateProfileString("Info", "Help", "", strBuilder, 255, m_strBtnMgrIni);
+            m_strHelp = strBuilder.ToString();
+            Debug.WriteLine("Help: " + m_strHelp);
+
             // The language must load before any FindResource call below, including the tray menu
             // text.
             LoadLanguage();
@@ -178,11 +183,6 @@ namespace BtnMgr
             Debug.WriteLine("Settings: " + m_strSettings);
 
             m_strSettingsExe = m_strAppPath + m_strSettings;
-
-            //--- Help ---
-            GetPrivateProfileString("Info", "Help", "", strBuilder, 255, m_strBtnMgrIni);
-            m_strHelp = strBuilder.ToString();
-            Debug.WriteLine("Help: " + m_strHelp);
 
             //--- Get BelleRex ---
             GetPrivateProfileString("Info", "BelleRex", "", strBuilder, 255, m_strBtnMgrIni);
@@ -392,6 +392,10 @@ namespace BtnMgr
             mi1.Text = (string)FindResource("Str_Exit");
             mi1.Click += new EventHandler(notifyIconMenuItem_Click);
             cm.MenuItems.Add(mi1);
+            System.Windows.Forms.MenuItem mi2 = new System.Windows.Forms.MenuItem();
+            mi2.Text = (string)FindResource("Str_Information");
+            mi2.Click += new EventHandler(notifyIconMenuItemInformation_Click);
+            cm.MenuItems.Add(mi2);
             this.notifyIcon.ContextMenu = cm;
             this.notifyIcon.Visible = true;
 
@@ -866,7 +870,7 @@ namespace BtnMgr
                 this.Resources.MergedDictionaries.Add(resDict);
 
                 //--- Help File ---
-                m_strHelp = m_strAppPath + m_strHelp + "_" + strLanguage + ".pdf";
+                m_strHelp = m_strHelp + "_" + strLanguage + ".pdf";
 
                 return;
             }
@@ -887,7 +891,7 @@ namespace BtnMgr
                 this.Resources.MergedDictionaries.Add(resDict);
 
                 //--- Help File ---
-                m_strHelp = m_strAppPath + m_strHelp + "_" + "en" + ".pdf";
+                m_strHelp = m_strHelp + "_" + "en" + ".pdf";
             }
         }
 
@@ -975,6 +979,35 @@ namespace BtnMgr
             // area after the process ends.
             this.notifyIcon.Dispose();
             this.Close();
+        }
+
+        /// <summary>
+        /// Opens the device information beside the main window. Like Exit it waits while a scan
+        /// window is open; an open info window is brought forward instead of a second one.
+        /// </summary>
+        void notifyIconMenuItemInformation_Click(object sender, EventArgs e)
+        {
+            if (CScanGlobal.scanWindow != null)
+            {
+                CScanGlobal.scanWindow.Activate();
+                return;
+            }
+
+            if (CScanGlobal.infoWindow != null)
+            {
+                CScanGlobal.infoWindow.Activate();
+                return;
+            }
+
+            InfoWindow dlg = new InfoWindow(this.Left, this.Top, this.Width, this.Height, m_strBtnMgrIni, m_strBtnMgrIni_InUsersAppDataLocalModel);
+            try
+            {
+                dlg.Show();
+            }
+            catch (InvalidOperationException)
+            {
+                // InfoWindow closes itself in its constructor when the scanner is not found.
+            }
         }
         #endregion
 
@@ -1602,6 +1635,7 @@ namespace BtnMgr
                     bitmapAlart.BeginInit();
                     bitmapAlart.UriSource = new Uri("/BtnMgr;component/Resources/alart_icon_24x24px.png", UriKind.Relative);
                     bitmapAlart.EndInit();
+                    Image_Alart.Source = bitmapAlart;
 
                     GetPrivateProfileString("ScanTo", "Folder_Title", "", strBuilder, 255, strButtonIni);
                     strValue = strBuilder.ToString();
