@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using System.IO;
-using ADF2.Liblary;
 
 namespace ADF2Setting
 {
