@@ -1243,10 +1243,11 @@ namespace ADF2Setting
                 item2.Content = strCurAppName;
                 item2.IsEnabled = true;
 
-                this.cboApplication.Items.Add(item2);
+                if (bAddCustomItem)
+                    this.cboApplication.Items.Add(item2);
 
-                //New add application execute index is the count in combobox minus 1.
-                this.cboApplication.SelectedIndex = (this.cboApplication.Items.Count - 1);
+                //A new application is appended and selected; one already in the lists is selected where it stands.
+                this.cboApplication.SelectedIndex = bAddCustomItem ? (this.cboApplication.Items.Count - 1) : progsPath.FindIndex(p => p.Contains(strCurAppName));
             }     
         }
 
