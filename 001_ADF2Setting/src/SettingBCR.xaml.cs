@@ -1116,7 +1116,7 @@ namespace ADF2Setting
         private void cboApplication_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iApplication = cboApplication.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change Application {0:G}", iApplication);
         }
         private void cboFileType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1139,7 +1139,7 @@ namespace ADF2Setting
         private void cboOCRLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iOCRLanguage = cboOCRLanguage.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_OCRLanguage = cboOCRLanguage.Text;
+            MainWindow.mySelf.m_strScanTo_OCRLanguage = Convert.ToString((cboOCRLanguage.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change OCR Language {0:G}", iOCRLanguage);
         }
         private void vSetDescreen()
