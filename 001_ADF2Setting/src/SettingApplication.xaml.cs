@@ -1783,6 +1783,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
 
@@ -1976,6 +1977,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // Recomputed after the combo's enabled state is settled, since both helpers read it.
             vSetDropoutAdvanced(cboColorDropout.IsEnabled);
@@ -2116,6 +2118,7 @@ namespace ADF2Setting
             if (!bEnable)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -2336,6 +2339,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

@@ -1176,6 +1176,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
         private void vSetSearchablePDF()
@@ -1340,6 +1341,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // vSetDropoutAdvanced never disables on its own when dropout is not "none". Passing
             // the combo's enable state keeps advanced off while dropout is disabled.
@@ -1464,6 +1466,7 @@ namespace ADF2Setting
             if (!bEnableStopScan)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -1659,6 +1662,7 @@ namespace ADF2Setting
                 //ColorDropout Index 0 : none
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

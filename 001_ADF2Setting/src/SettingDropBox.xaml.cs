@@ -1662,6 +1662,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
 
@@ -1876,6 +1877,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
 
             // Advanced follows the combo's enabled state and the None choice, then the threshold
@@ -2026,6 +2028,7 @@ namespace ADF2Setting
             if (!bIsEnable)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
 
                 chkStopScanning.IsChecked = false;
@@ -2261,6 +2264,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

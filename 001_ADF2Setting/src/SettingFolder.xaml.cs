@@ -1185,6 +1185,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
 
@@ -1358,6 +1359,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
 
             // Runs after the enable decision so the advanced checkbox and the threshold slider
@@ -1495,6 +1497,7 @@ namespace ADF2Setting
                 // Disabling stop-scanning also clears and locks the alarm, because the alarm is
                 // offered only while stop-scanning is on.
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -1685,6 +1688,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

@@ -1214,6 +1214,7 @@ namespace ADF2Setting
             {
                 this.chkDescreen.IsEnabled = false;
                 this.chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
 
@@ -1399,6 +1400,7 @@ namespace ADF2Setting
                 this.cboColorDropout.IsEnabled = false;
                 this.chkDropoutAdvanced.IsEnabled = false;
                 this.chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // Runs even when dropout is disabled, so the advanced option and the threshold follow
             // the combo's enabled state.
@@ -1530,6 +1532,7 @@ namespace ADF2Setting
             if (!enable)
             {
                 this.chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 this.chkMultiFeedAlarmOn.IsEnabled = false;
                 this.chkStopScanning.IsChecked = false;
                 this.chkStopScanning.IsEnabled = false;
@@ -1720,6 +1723,7 @@ namespace ADF2Setting
             {
                 this.chkDropoutAdvanced.IsEnabled = false;
                 this.chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

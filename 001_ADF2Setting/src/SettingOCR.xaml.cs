@@ -1361,10 +1361,10 @@ namespace ADF2Setting
             }
             else
             {
-                // Only the checkbox is cleared here. The shared descreen value is written solely
-                // by chkDescreen_Click.
+                // Clearing the box also stores descreen as off.
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
         //-------------------- Searchable PDF -------------
@@ -1514,6 +1514,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // cboColorDropout.IsEnabled was just set above, so this passes on whether dropout is
             // available.
@@ -1715,11 +1716,12 @@ namespace ADF2Setting
                 bEnable = false;
             }
 
-            // Disabling clears both boxes and stores 0 for stop scanning. The enabled branch
+            // Disabling clears both boxes and stores 0 for both. The enabled branch
             // leaves chkMultiFeedAlarmOn as it is; only chkStopScanning_Click enables it.
             if (bEnable == false)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
 
                 chkStopScanning.IsChecked = false;
@@ -1919,6 +1921,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

@@ -1724,6 +1724,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
         /******************************************************************************
@@ -1981,6 +1982,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // Passes whether the dropout combo is now enabled.
             vSetDropoutAdvanced(cboColorDropout.IsEnabled);
@@ -2141,6 +2143,7 @@ namespace ADF2Setting
             if (!bEnable)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -2363,6 +2366,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {
