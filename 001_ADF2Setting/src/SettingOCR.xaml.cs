@@ -1372,11 +1372,10 @@ namespace ADF2Setting
         {
             System.Diagnostics.Debug.WriteLine("vSetSearchablePDF");
             
-            // Always checks and locks the box, whatever the file type. Only the checkbox changes
-            // here. m_strScanTo_SearchablePDF is written by vSetManagerForPDFA or
-            // chkSearchablePDF_Click.
+            // Always checks and locks the box, whatever the file type, and stores it as on.
             chkSearchablePDF.IsChecked = true;
             chkSearchablePDF.IsEnabled = false;
+            MainWindow.mySelf.m_strScanTo_SearchablePDF = "1";
         }
         //-------------------Save to PC------------------------
         private void vSetManagerForPDFA()
