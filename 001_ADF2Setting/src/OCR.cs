@@ -76,6 +76,20 @@ namespace ADF2Setting
                     if (OCRLanguageList[i].ToString().Equals("繁體中文"))
                         OCRLanguageList[i] = "Traditional Chinese";
                 }
+
+                // Success also needs the engine's executable registered under App Paths with a major
+                // file version of at least 9.
+                string strFR_EXE_Path = GetApplicationExePath("Sprint.exe");
+                if (strFR_EXE_Path != null)
+                {
+
+                    Debug.WriteLine("Fine Reader is : " + strFR_EXE_Path);
+
+                    if (GetFineReaderExeFileMajorPart(strFR_EXE_Path) >= 9)
+                    {
+                        return true;
+                    }
+                }
             }
             catch (BadImageFormatException badEX)
             {
@@ -86,20 +100,6 @@ namespace ADF2Setting
             {
                 Debug.WriteLine("OCR has not installed.");
                 return false;
-            }
-
-            // Success also needs the engine's executable registered under App Paths with a major
-            // file version of at least 9.
-            string strFR_EXE_Path = GetApplicationExePath("Sprint.exe");
-            if (strFR_EXE_Path != null)
-            {
-
-                Debug.WriteLine("Fine Reader is : " + strFR_EXE_Path);
-
-                if (GetFineReaderExeFileMajorPart(strFR_EXE_Path) >= 9)
-                {
-                    return true;
-                }
             }
 
             return false;
