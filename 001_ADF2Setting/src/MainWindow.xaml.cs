@@ -305,7 +305,6 @@ namespace ADF2Setting
 				m_strScanToCaption[6] = "strBaiduYun";
 				m_strScanToCaption[7] = "strWeiYun";
 			}
-			bUltrasonicExist = GetPrivateProfileInt("Info", "Ultrasonic", 1, m_strAppPath + "BtnMgr.ini") != 0;
 
 			this.Title = local.GetString("strJobSetting");
 			lblScanTo.Content = local.GetString("strScanTo");
@@ -408,6 +407,8 @@ namespace ADF2Setting
 
 		private void vLoadSettings()
 		{
+			bUltrasonicExist = GetPrivateProfileInt("Info", "Ultrasonic", 1, m_strAppPath + "BtnMgr.ini") != 0;
+
 			// A destination without a page here, such as Email, opens on the first one.
 			m_strScanTo = strReadKey("ScanTo", "ScanTo");
 			if (Array.IndexOf(m_strScanToList, m_strScanTo) < 0)
@@ -580,24 +581,30 @@ namespace ADF2Setting
 				PostMessage(hWnd, WM_USER + 1, IntPtr.Zero, IntPtr.Zero);
 		}
 
+		private bool bIsFlatbed()
+		{
+			return m_strScanSettings_ScanSource[m_intScanSettings_ScanSource].ToLower().Contains("flatbed");
+		}
+
 		/// <summary>
 		/// Legal is longer than the flatbed glass, so it is offered for the feeder only.
 		/// </summary>
 		internal bool bIsLegalCanEnable()
 		{
-			return !m_strScanSettings_ScanSource[m_intScanSettings_ScanSource].ToLower().Contains("flatbed");
+			return !bIsFlatbed();
 		}
 
 		/// <summary>
-		/// A long sheet runs through the feeder as single pages, and its 118 inches must stay
+		/// A long sheet runs through the feeder as single pages, and its full height must stay
 		/// within the 65535 pixels of a JPEG file at the chosen resolution.
 		/// </summary>
 		internal bool bIsLongSheetCanEnable(string strFileType)
 		{
-			if (!bIsLegalCanEnable() || m_intScanSettings_MergeImages == 1)
+			if (bIsFlatbed() || m_intScanSettings_MergeImages == 1)
 				return false;
+			int iHeight = m_intScanSizeH[Array.IndexOf(m_strScanSettings_ScanSize, "LongSheet")];
 			int iReso = Convert.ToInt32(m_strScanSettings_ScanResolution[m_intScanSettings_ScanResolution]);
-			return !(strFileType.ToLower().Contains("jpg") && m_intScanSizeH[8] * iReso / 100 > 65535);
+			return !(strFileType.ToLower().Contains("jpg") && iHeight * iReso / 100 > 65535);
 		}
 
 		/// <summary>
