@@ -281,7 +281,6 @@ namespace ADF2Setting
 			UpdateLocalizeUI();
 			vLoadSettings();
 
-			// Selecting the destination shows its page.
 			txtButtonCustomName.Text = m_strScanTo_Title;
 			for (int i = 0; i < m_strScanToList.Length; i++)
 			{
@@ -289,6 +288,7 @@ namespace ADF2Setting
 				cbi.Content = local.GetString(m_strScanToCaption[i]);
 				cboScanTo.Items.Add(cbi);
 			}
+			// Selecting the destination shows its page.
 			cboScanTo.SelectedIndex = Array.IndexOf(m_strScanToList, m_strScanTo);
 		}
 
