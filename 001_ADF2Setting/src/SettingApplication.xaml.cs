@@ -1243,10 +1243,11 @@ namespace ADF2Setting
                 item2.Content = strCurAppName;
                 item2.IsEnabled = true;
 
-                this.cboApplication.Items.Add(item2);
+                if (bAddCustomItem)
+                    this.cboApplication.Items.Add(item2);
 
-                //New add application execute index is the count in combobox minus 1.
-                this.cboApplication.SelectedIndex = (this.cboApplication.Items.Count - 1);
+                //A new application is appended and selected; one already in the lists is selected where it stands.
+                this.cboApplication.SelectedIndex = bAddCustomItem ? (this.cboApplication.Items.Count - 1) : progsPath.FindIndex(p => p.Contains(strCurAppName));
             }     
         }
 
@@ -1782,6 +1783,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
 
@@ -1975,6 +1977,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // Recomputed after the combo's enabled state is settled, since both helpers read it.
             vSetDropoutAdvanced(cboColorDropout.IsEnabled);
@@ -2115,6 +2118,7 @@ namespace ADF2Setting
             if (!bEnable)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -2335,6 +2339,7 @@ namespace ADF2Setting
             {
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {

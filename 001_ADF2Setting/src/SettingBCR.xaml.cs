@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using System.IO;
-using ADF2.Liblary;
 
 namespace ADF2Setting
 {
@@ -1117,7 +1116,7 @@ namespace ADF2Setting
         private void cboApplication_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iApplication = cboApplication.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change Application {0:G}", iApplication);
         }
         private void cboFileType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1140,7 +1139,7 @@ namespace ADF2Setting
         private void cboOCRLanguage_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iOCRLanguage = cboOCRLanguage.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_OCRLanguage = cboOCRLanguage.Text;
+            MainWindow.mySelf.m_strScanTo_OCRLanguage = Convert.ToString((cboOCRLanguage.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change OCR Language {0:G}", iOCRLanguage);
         }
         private void vSetDescreen()
@@ -1177,6 +1176,7 @@ namespace ADF2Setting
             {
                 chkDescreen.IsEnabled = false;
                 chkDescreen.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_Descreen = 0;
             }
         }
         private void vSetSearchablePDF()
@@ -1341,6 +1341,7 @@ namespace ADF2Setting
                 cboColorDropout.IsEnabled = false;
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             // vSetDropoutAdvanced never disables on its own when dropout is not "none". Passing
             // the combo's enable state keeps advanced off while dropout is disabled.
@@ -1465,6 +1466,7 @@ namespace ADF2Setting
             if (!bEnableStopScan)
             {
                 chkMultiFeedAlarmOn.IsChecked = false;
+                MainWindow.mySelf.m_intScanSettings_MultiFeedAlarmOn = 0;
                 chkMultiFeedAlarmOn.IsEnabled = false;
                 chkStopScanning.IsChecked = false;
                 chkStopScanning.IsEnabled = false;
@@ -1660,6 +1662,7 @@ namespace ADF2Setting
                 //ColorDropout Index 0 : none
                 chkDropoutAdvanced.IsEnabled = false;
                 chkDropoutAdvanced.IsChecked = false;
+                MainWindow.mySelf.m_intImageAdjustment_FilterThresholdEnabled = 0;
             }
             else
             {
