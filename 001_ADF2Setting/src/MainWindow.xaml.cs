@@ -451,7 +451,7 @@ namespace ADF2Setting
 			m_intImageAdjustment_ColorDropOutIdx = iValidIndex(iReadKey("ImageAdjustment", "ColorDropOutIdx"), m_strColorDropOut.Length);
 			m_intImageAdjustment_FilterThreshold = iReadKey("ImageAdjustment", "ColorDropOutFilterThreshold");
 			m_intImageAdjustment_FilterThresholdEnabled = iReadKey("ImageAdjustment", "ColorDropOutFilterThresholdEnable");
-			m_intImageAdjustment_RotationIdx = iValidIndex(iReadKey("ImageAdjustment", "RotationIdx"), 4);
+			m_intImageAdjustment_RotationIdx = iValidIndex(iReadKey("ImageAdjustment", "ImageRotationIdx"), 4);
 		}
 
 		/// <summary>
@@ -519,7 +519,7 @@ namespace ADF2Setting
 			vWriteKey("ImageAdjustment", "ColorDropOutIdx", m_intImageAdjustment_ColorDropOutIdx);
 			vWriteKey("ImageAdjustment", "ColorDropOutFilterThreshold", m_intImageAdjustment_FilterThreshold);
 			vWriteKey("ImageAdjustment", "ColorDropOutFilterThresholdEnable", m_intImageAdjustment_FilterThresholdEnabled);
-			vWriteKey("ImageAdjustment", "RotationIdx", m_intImageAdjustment_RotationIdx);
+			vWriteKey("ImageAdjustment", "ImageRotationIdx", m_intImageAdjustment_RotationIdx);
 
 			vWriteKey("Settings", "SettingDone", 1);
 		}

@@ -144,8 +144,8 @@ namespace BtnMgr
         /// The [Info] keys of Proc.ini that BelleRex reads once at its start, from the button's
         /// settings. Source is 0 flatbed, 1 ADF simplex, 2 ADF duplex (SpiScanSource 0, 4, 5);
         /// Mode is 0 black and white, 1 gray, 2 colour (SpiScanMode), 3 mixed (ScanModeIdx 3);
-        /// Rotation is RotationIdx: 1 turns 90 degrees clockwise, 2 counterclockwise, 3 by 180.
-        /// No button setting asks for automatic rotation.
+        /// Rotation is RotationIdx: 1 turns 90 degrees clockwise, 2 counterclockwise, 3 by 180;
+        /// RotationIdx 4 (TextOrientationDetect) asks for automatic rotation instead.
         /// </summary>
         internal static List<KeyValuePair<string, string>> GetProcInfo(IDictionary<string, string> button, string strSpiSaveMainFilename)
         {
@@ -158,12 +158,13 @@ namespace BtnMgr
             add("AutoCrop", GetSetting(button, "ScanSize", "").CompareTo("Auto") == 0 ? "1" : "0");
             copy("AutoDeskew", "Deskew");
             copy("BlankPageRemoval", "BlankPageRemoval");
-            add("AutoRotation", "0");
+            bool bAutoRotation = GetSetting(button, "RotationIdx", "0") == "4";
+            add("AutoRotation", bAutoRotation ? "1" : "0");
             copy("TextEnhance", "TextEnhanced");
             copy("UnsharpMask", "UnsharpMask");
             copy("Descreen", "Descreen");
             copy("PunchHolesRemoval", "PunchHolesRemoval");
-            copy("Rotation", "RotationIdx");
+            add("Rotation", bAutoRotation ? "0" : GetSetting(button, "RotationIdx", "0"));
             copy("ColorDropOutIdx", "ColorDropOutIdx");
             copy("ColorDropOutFilterThreshold", "ColorDropOutFilterThreshold");
             copy("ColorDropOutFilterThresholdEnable", "ColorDropOutFilterThresholdEnable");

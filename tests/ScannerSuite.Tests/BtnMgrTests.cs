@@ -61,6 +61,12 @@ namespace ScannerSuite.Tests
             Assert.Equal("Invoice", job["CustomFilename"]);
             Assert.Equal("7", job["CustomSerial"]);
             Assert.Equal("20240102030405", job["SpiSaveMainFilename"]);
+            Assert.Equal("0", job["AutoRotation"]);
+
+            // TextOrientationDetect, the last orientation, is BelleRex's automatic rotation.
+            job = Job(ButtonSettings("RotationIdx", "4"));
+            Assert.Equal("1", job["AutoRotation"]);
+            Assert.Equal("0", job["Rotation"]);
         }
 
         [Fact]
