@@ -177,8 +177,9 @@ namespace ADF2Setting
 		internal string[] m_strScanSettings_OriginalType = { "Text", "Photo", "Text/Photo" };
 		private string[] m_strColorDropOut = { "None", "Red", "Green", "Blue" };
 		/// <summary>
-		/// Scan area of each m_strScanSettings_ScanSize entry in 1/100 inch, as SpiScanWidth and
-		/// SpiScanHeight hold it (A4 is 826 x 1169). Auto takes the card board area, as CScanSize does.
+		/// Scan area of each m_strScanSettings_ScanSize entry in 1/100 inch (A4 is 826 x 1169);
+		/// SpiScanWidth and SpiScanHeight hold it at the scan resolution. Auto takes the card board
+		/// area, as CScanSize does.
 		/// </summary>
 		private int[] m_intScanSizeW = { 850, 826, 582, 413, 693, 492, 850, 850, 826 };
 		private int[] m_intScanSizeH = { 1184, 1169, 826, 583, 984, 693, 1100, 1400, 11800 };
@@ -494,9 +495,11 @@ namespace ADF2Setting
 				iHeight = (int)(m_intScanSettings_LongSheetLength * 100 / 25.4);
 			vWriteKey("ScanSettings", "ScanSize", m_strScanSettings_ScanSize[iSize]);
 			vWriteKey("ScanSettings", "LongSheetLength", m_intScanSettings_LongSheetLength);
-			vWriteKey("ScanSettings", "SpiScanWidth", m_intScanSizeW[iSize]);
-			vWriteKey("ScanSettings", "SpiScanHeight", iHeight);
-			vWriteKey("ScanSettings", "SpiScanResolution", m_strScanSettings_ScanResolution[m_intScanSettings_ScanResolution]);
+			// The driver takes the scan area in pixels at the scan resolution.
+			int iDPI = Convert.ToInt32(m_strScanSettings_ScanResolution[m_intScanSettings_ScanResolution]);
+			vWriteKey("ScanSettings", "SpiScanWidth", m_intScanSizeW[iSize] * iDPI / 100);
+			vWriteKey("ScanSettings", "SpiScanHeight", iHeight * iDPI / 100);
+			vWriteKey("ScanSettings", "SpiScanResolution", iDPI);
 			vWriteKey("ScanSettings", "RotationContent", m_strScanSettings_DocumentOrientation[m_intScanSettings_DocumentOrientation]);
 			vWriteKey("ScanSettings", "RotationIdx", m_intScanSettings_DocumentOrientation);
 			vWriteKey("ScanSettings", "Deskew", m_intScanSettings_Deskew);
