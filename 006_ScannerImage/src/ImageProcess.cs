@@ -149,7 +149,7 @@ namespace ScannerImage
         [DllImport("nsIPfeature_W.dll", EntryPoint = "nsIPDenoiseByBilateralFilter", CallingConvention = CallingConvention.Cdecl)]
         public static extern bool nsIPDenoiseByBilateralFilter_W(ref IP_MAT pSrc, ref IP_MAT pDst, double sigma);
 
-        [DllImport("nsIPfeature_W.dll", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("nsIPfeature_W.dll", EntryPoint = "nsIPEdgeCorrection", CallingConvention = CallingConvention.Cdecl)]
         public static extern bool nsIPEdgeCorrection_W(ref IP_MAT pSrc, ref IP_MAT pDst);
 
         #endregion

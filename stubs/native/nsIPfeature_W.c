@@ -3,7 +3,7 @@
  * (punch holes, edge correction), which this repository cannot hold. It lets those steps of
  * ScannerImage.ImageProcess run on Linux under Mono: the gate answers 42, as the C# requires, and
  * every filter succeeds and gives the page back unchanged. Only the functions the C# calls, cdecl,
- * under the entry names its DllImports give (EntryPoint where they set one).
+ * under the entry names its DllImports give (their EntryPoint).
  */
 #include "ipmat.h"
 
@@ -17,7 +17,7 @@ BOOL nsIPRemovePunchHoles(IP_MAT *pSrc, IP_MAT *pDst)
     return SamePage(pSrc, pDst);
 }
 
-BOOL nsIPEdgeCorrection_W(IP_MAT *pSrc, IP_MAT *pDst)
+BOOL nsIPEdgeCorrection(IP_MAT *pSrc, IP_MAT *pDst)
 {
     return SamePage(pSrc, pDst);
 }
