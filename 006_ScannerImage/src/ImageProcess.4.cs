@@ -495,10 +495,6 @@ namespace ScannerImage
 
                     if (isBlackEx(x,y))
                     {
-                        // When the extra test on this pixel or its neighbour passes, the stored
-                        // position becomes the running counter s instead of x.
-                        if (isBlackEx3(x, y)) { x = s; }
-                        else if (isBlackEx3(x + 1, y)) { x = s; }
                         nLeftMatrix[y] = x;
                         break;
                     }
@@ -517,8 +513,6 @@ namespace ScannerImage
 
                     if (isBlackEx(x,y))
                     {
-                        if (isBlackEx3(x, y)) { x = s; }
-                        else if (isBlackEx3(x - 1, y)) { x = s; }
                         nRightMatrix[y] = x;
                         break;
                     }
@@ -537,8 +531,6 @@ namespace ScannerImage
                 {
                     if (isBlackEx2(x, y))
                     {
-                        if (isBlackEx1(x, y)) { y = s; }
-                        else if (isBlackEx1(x, y + 1)) { y = s; }
                         nTopMatrix[x] = y;
                         break;
 
@@ -557,8 +549,6 @@ namespace ScannerImage
                 {
                     if (isBlackEx2(x, y))
                     {
-                        if (isBlackEx1(x,y)) { y = s; }
-                        else if (isBlackEx1(x,y-1)) { y = s; }
                         nBottomMatrix[x] = y;
                         break;
 
@@ -697,12 +687,10 @@ namespace ScannerImage
                     else
                     {
                         // An interior hit needs a dark pixel with a light pixel at it or just
-                        // beyond; on the first and last rows the dark pixel alone is enough.
-                        if (isWhiteEx(x, y) && (y == 0 || y == height - 1 || !isWhiteEx2(x, y) || !isWhiteEx2(x + 1, y)))
+                        // beyond.
+                        if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x + 1, y)))
                         {
 
-                                if (isWhiteEx3(x, y)) { x = s; }
-                                else if (isWhiteEx3(x + 1, y)) { x = s; }
 
                                 nLeftMatrix[y] = x;
                                 break;
@@ -733,11 +721,9 @@ namespace ScannerImage
                     }
                     else
                     {
-                        if (isWhiteEx(x, y) && (y == 0 || y == height - 1 || !isWhiteEx2(x, y) || !isWhiteEx2(x - 1, y)))
+                        if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x - 1, y)))
                         {
                             
-                                if (isWhiteEx3(x, y)) { x = s; }
-                                else if (isWhiteEx3(x - 1, y)) { x = s; }
                             
                             nRightMatrix[y] = x;
                             break;
@@ -766,12 +752,9 @@ namespace ScannerImage
                     }
                     else
                     {
-                        // Interior rows use the narrower test, which only matches when blue and
-                        // green equal the threshold exactly.
-                        if (isWhiteEx1(x, y))
+                        // Interior rows mark the first pixel brighter than the threshold.
+                        if (isWhiteEx2(x, y))
                         {
-                            if (isWhiteEx(x, y)) { y = s; }
-                            else if (isWhiteEx(x, y + 1)) { y = s; }
                             nTopMatrix[x] = y;
                             break;
                         }
@@ -798,10 +781,8 @@ namespace ScannerImage
                     }
                     else
                     {
-                        if (isWhiteEx1(x, y))
+                        if (isWhiteEx2(x, y))
                         {                          
-                            if (isWhiteEx(x, y)) { y = s; }
-                            else if (isWhiteEx(x, y -1 )) { y = s; }
                                                         nBottomMatrix[x] = y;
                             break;
                         }

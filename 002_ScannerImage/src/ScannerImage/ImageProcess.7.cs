@@ -400,8 +400,8 @@ namespace ScannerImage
 
             if (m_dbDeskewAngle > 0)
             {
-                n_CenterX = (int)(dblCenterX * Math.Cos(degreesRed) + dblCenterY * Math.Sin(degreesRed));
-                n_CenterY = (int)(-dblCenterX * Math.Sin(degreesRed) + dblCenterY * Math.Cos(degreesRed) + nOrgWidth * (Math.Sin(degreesRed)));
+                n_CenterX = (int)(dblCenterX * Math.Cos(degreesRed) - dblCenterY * Math.Sin(degreesRed) + nOrgHeight * (Math.Sin(degreesRed)));
+                n_CenterY = (int)(dblCenterX * Math.Sin(degreesRed) + dblCenterY * Math.Cos(degreesRed));
             }
             else
             {
