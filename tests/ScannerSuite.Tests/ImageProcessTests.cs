@@ -11,31 +11,68 @@ namespace ScannerSuite.Tests
     public class ImageProcessTests
     {
         private const int NS_LANGUAGE_ALL = 3855;
-        private static readonly Rectangle Sheet = new Rectangle(100, 120, 600, 800);
+        private static readonly Size WhiteScan = new Size(1275, 1300);
 
-        /// <summary>BelleRex: new ImageProcess(resolution, mode, 0, original type), sheet-fed source 1.</summary>
-        private static ImageProcess BelleRexPage(bool crop, bool deskew, bool blank)
+        /// <summary>
+        /// As BelleRex (white background) and WpfPanel3 (black background) set it up: 150 dpi, colour,
+        /// sheet-fed source 1.
+        /// </summary>
+        private static ImageProcess Page(bool crop, bool deskew, bool blank, bool whiteBackground = true)
         {
-            ImageProcess ip = new ImageProcess(100, 2, 0, 0);
+            ImageProcess ip = new ImageProcess(150, 2, 0, 0, whiteBackground);
             ip.ImageProcessSetting(crop, deskew, blank, false, false, false, false, false, NS_LANGUAGE_ALL, 1, 0, 0);
             return ip;
         }
 
-        [Fact]
-        public void BelleRexPageIsCroppedToTheSheetAndDeskewed()
+        /// <summary>
+        /// The text rows stand level in the page: at two columns 600 px apart each row is dark on the
+        /// same lines.
+        /// </summary>
+        private static void AssertLevelRows(Bitmap page)
         {
-            Bitmap src = TestPages.Scan(Color.White, Sheet, true);
+            int x1 = page.Width / 2 - 300, x2 = page.Width / 2 + 300, dark = 0, apart = 0;
+            for (int y = 0; y < page.Height; y++)
+            {
+                bool d1 = page.GetPixel(x1, y).G < 100, d2 = page.GetPixel(x2, y).G < 100;
+                if (d1) dark++;
+                if (d1 != d2) apart++;
+            }
+            Assert.True(dark > 200, "text rows kept: " + dark);
+            Assert.True(apart < 60, "lines where the rows are not level: " + apart);
+        }
+
+        [Fact]
+        public void BelleRexPageWithAThinEdgeIsCroppedToTheSheetAndDeskewed()
+        {
+            Bitmap src = TestPages.Scan(Color.White, WhiteScan, 3, Point.Empty, 6);
             Bitmap dst = src;
-            Assert.Equal(0, BelleRexPage(true, true, true).OneImageProcess(src, ref dst));
+            Assert.Equal(0, Page(true, true, true).OneImageProcess(src, ref dst));
 
             Assert.NotSame(src, dst);
-            Assert.InRange(dst.Width, Sheet.Width - 20, Sheet.Width + 20);
-            Assert.True(dst.Height <= 1100);
-            // The rows of text stand inside the cropped page.
-            int dark = 0;
+            AssertLevelRows(dst);
+            Assert.InRange(dst.Width, 870, 910);
+            Assert.InRange(dst.Height, 1190, 1245);
+        }
+
+        [Fact]
+        public void WpfPanel3OffCentrePageOnBlackIsCroppedToTheSheetAndDeskewed()
+        {
+            Bitmap src = TestPages.Scan(Color.Black, new Size(1275, 1650), -2.5f, new Point(150, 100), 0);
+            Bitmap dst = src;
+            Assert.Equal(0, Page(true, true, false, false).OneImageProcess(src, ref dst));
+
+            AssertLevelRows(dst);
+            Assert.InRange(dst.Width, 870, 910);
+            Assert.InRange(dst.Height, 1165, 1205);
+            // No backdrop is left on the border.
+            int backdrop = 0;
+            for (int x = 0; x < dst.Width; x++)
+                for (int y = 0; y < dst.Height; y += dst.Height - 1)
+                    if (dst.GetPixel(x, y).G < 100) backdrop++;
             for (int y = 0; y < dst.Height; y++)
-                if (dst.GetPixel(dst.Width / 2, y).G < 100) dark++;
-            Assert.True(dark > 100, "text rows kept: " + dark);
+                for (int x = 0; x < dst.Width; x += dst.Width - 1)
+                    if (dst.GetPixel(x, y).G < 100) backdrop++;
+            Assert.True(backdrop < 20, "backdrop pixels on the border: " + backdrop);
         }
 
         [Fact]
@@ -43,25 +80,13 @@ namespace ScannerSuite.Tests
         {
             Bitmap blank = TestPages.Plain(850, 1100, Color.White);
             Bitmap dst = blank;
-            Assert.Equal(1, BelleRexPage(false, false, true).OneImageProcess(blank, ref dst));
+            Assert.Equal(1, Page(false, false, true).OneImageProcess(blank, ref dst));
             Assert.Null(dst);
 
-            Bitmap page = TestPages.Scan(Color.White, Sheet, true);
+            Bitmap page = TestPages.Scan(Color.White, WhiteScan, 0, Point.Empty, 6);
             dst = page;
-            Assert.Equal(0, BelleRexPage(false, false, true).OneImageProcess(page, ref dst));
+            Assert.Equal(0, Page(false, false, true).OneImageProcess(page, ref dst));
             Assert.Same(page, dst);
-        }
-
-        [Fact]
-        public void WpfPanel3BlackBackgroundPageComesThroughCropAndDeskew()
-        {
-            Bitmap src = TestPages.Scan(Color.Black, Sheet, true);
-            ImageProcess ip = new ImageProcess(100, 2, 0, 0, false);
-            ip.ImageProcessSetting(true, true, false, false, false, false, false, false, NS_LANGUAGE_ALL, 1, 0, 0);
-            Bitmap dst = src;
-            Assert.Equal(0, ip.OneImageProcess(src, ref dst));
-            Assert.NotNull(dst);
-            Assert.True(dst.Width <= 850 && dst.Height <= 1100);
         }
 
         [Fact]
@@ -70,7 +95,7 @@ namespace ScannerSuite.Tests
             string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string src = Path.Combine(dir, "page.bmp"), dst = Path.Combine(dir, "out.bmp");
-            using (Bitmap page = TestPages.Scan(Color.White, Sheet, true))
+            using (Bitmap page = TestPages.Scan(Color.White, WhiteScan, 0, Point.Empty, 6))
                 page.Save(src, System.Drawing.Imaging.ImageFormat.Bmp);
 
             ImageProcess ip = new ImageProcess(100, 2, 0, 0);
