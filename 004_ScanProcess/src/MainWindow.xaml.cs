@@ -62,7 +62,7 @@ namespace ScanProcess
 
             try
             {
-                // Unhandled messages leave strStatus null, which clears the status text below.
+                // Other messages leave strStatus null and the status text as it is.
                 if (msg == WM_SCANNING)
                 {
                     BtnCancel.IsEnabled = false;
@@ -95,12 +95,10 @@ namespace ScanProcess
 
                 else if (msg == WM_PROCESSOK)
                 {
-                    // Close runs before the status update below, so the text is set on a closing
-                    // window.
                     this.Close();
                 }
 
-                TextBlock_Status.Text = strStatus;
+                if (strStatus != null) TextBlock_Status.Text = strStatus;
                 return IntPtr.Zero;
             }
             catch (Exception ex)
