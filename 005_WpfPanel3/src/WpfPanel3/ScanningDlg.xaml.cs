@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 
 namespace WpfPanel3
@@ -10,6 +11,9 @@ namespace WpfPanel3
     /// </summary>
     public partial class ScanningDlg : Window
     {
+        // Set by ScanningDlgClose: only the scan flow closes this window.
+        private bool m_bFlowClose = false;
+
         public ScanningDlg()
         {
             InitializeComponent();
@@ -25,12 +29,22 @@ namespace WpfPanel3
 
         internal void ScanningDlgClose()
         {
+            m_bFlowClose = true;
             Dispatcher.BeginInvoke(new Action(Close));
         }
 
         private void Button_Cancel_Click(object sender, RoutedEventArgs e)
         {
             Prescan.scanUI.CancelScanning();
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            // The close box and Alt+F4 cancel the scan as the Cancel button does; the window stays
+            // until the scan flow closes it.
+            if (m_bFlowClose) return;
+            Prescan.scanUI.CancelScanning();
+            e.Cancel = true;
         }
 
         private void Window_Closed(object sender, EventArgs e)

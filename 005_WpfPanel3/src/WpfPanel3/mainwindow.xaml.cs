@@ -2126,7 +2126,7 @@ namespace WpfPanel3
             }
             if (Prescan.scanningDlg != null)
             {
-                Prescan.scanningDlg.Close();
+                Prescan.scanningDlg.ScanningDlgClose();
                 Prescan.scanningDlg = null;
             }
              
