@@ -53,20 +53,22 @@ namespace PanelScanApp.Module
     }
 
     /// <summary>
-    /// The status ADFSpi.dll passes to the scanning callback. The numbers are the driver's and no
-    /// code here shows them; they must match ADFSpi.dll.
+    /// The status ADFSpi.dll passes to the scanning callback. The driver's numbers are not in this
+    /// repository: these are placeholders, numbered by the event each name's case in
+    /// CSpiScan.ScanImgCallback handles, as one set with BtnMgr's WIAScanner.SCANSTATUSDEFINE (the
+    /// same event has the same number in both). They must be replaced by ADFSpi.dll's values.
     /// </summary>
     public enum ADF_RET_STATUS
     {
         ADF_SCANNING_SUCCESS = 0,
-        ADF_PAGE_SCANNED = 1,
-        ADF_DOUBLE_SHEETS_FEEDED = 2,
+        ADF_PAGE_SCANNED = 5,
+        ADF_DOUBLE_SHEETS_FEEDED = 1,
         ADF_CHECK_PAPER = 3,
-        ADF_SKEW_PAPER = 4,
-        ADF_JAM_PAPER = 5,
-        ADF_COVER_OPEN = 6,
-        ADF_NOTALLOW_BOTHSIDES = 7,
-        DEVICE_NOT_FOUND = 8,
+        ADF_SKEW_PAPER = 10,
+        ADF_JAM_PAPER = 4,
+        ADF_COVER_OPEN = 11,
+        ADF_NOTALLOW_BOTHSIDES = 12,
+        DEVICE_NOT_FOUND = 13,
     }
 
     /// <summary>
