@@ -27,6 +27,8 @@ namespace ADF2Setting
         internal bool bPageManagerInitialSucceed = false;
         internal string[] strFileTypeContent;
         internal string[] strOcrLanguageList;
+        // The one resolution the page offers, the items of cboScanResolution.
+        private string[] szResolution = {"400"};
         Localization local;
         [System.Runtime.InteropServices.DllImport("kernel32")]
         private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
@@ -317,7 +319,6 @@ namespace ADF2Setting
             // is an index into that array.
             cboDocumentOrientation.SelectedIndex = MainWindow.mySelf.m_intScanSettings_DocumentOrientation;
 
-            string[] szResolution = {"400"};
             for (i = 0; i < szResolution.Length; i++)
             {
                 cmbItem = new ComboBoxItem();
@@ -328,9 +329,7 @@ namespace ADF2Setting
             // Raises cboScanResolution_SelectionChanged, which needs file type, scan size and the
             // orientation combo already filled.
             cboScanResolution.SelectedIndex = 0;
-            // This runs after the SelectedIndex assignment above, whose handler has just stored
-            // the combo index 0. This line leaves 3 in the shared setting instead.
-            MainWindow.mySelf.m_intScanSettings_ScanResolution = 3;
+            // Its handler has just stored the index of 400 in the host's list, which the save writes.
 
             //Scan Source
             for (i = 0; i < MainWindow.mySelf.m_strScanSettings_ScanSource.Length; i++)
@@ -863,8 +862,8 @@ namespace ADF2Setting
         private void cboScanResolution_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iResolution = cboScanResolution.SelectedIndex;
-            // Stores the combo index, not the dpi value.
-            MainWindow.mySelf.m_intScanSettings_ScanResolution = iResolution;
+            // Stores the index of the chosen dpi in the host's list, which the save writes.
+            MainWindow.mySelf.m_intScanSettings_ScanResolution = Array.IndexOf(MainWindow.mySelf.m_strScanSettings_ScanResolution, szResolution[iResolution]);
             Console.WriteLine("change resolution {0:G}", iResolution);
             vSetScanSizeLongSheet();
             vSetScanSizeA5B5();
@@ -1506,9 +1505,9 @@ namespace ADF2Setting
         private void vSetScanSizeA5B5()
         {
             int i;
-            // Assumes cboScanResolution items line up by index with
-            // m_strScanSettings_ScanResolution, whose entries are dpi numbers as strings.
-            Int32 iResIndex = System.Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
+            // cboScanResolution items line up by index with szResolution, whose entries are dpi
+            // numbers as strings.
+            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
 
             // At 100 dpi every "A5B5"-tagged size is hidden. A selection on one of them falls back
             // to index 0.
@@ -1556,7 +1555,7 @@ namespace ADF2Setting
             for (i = 0; i < cboScanResolution.Items.Count; i++)
             {
                 ComboBoxItem cmbItem = cboScanResolution.Items[i] as ComboBoxItem;
-                j = System.Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[i]);
+                j = System.Convert.ToInt32(szResolution[i]);
                 // Entries above 600 dpi are offered only for a flatbed source.
                 if (j > 600 && !bAllowHighResolution)
                 {
@@ -1810,7 +1809,7 @@ namespace ADF2Setting
         {
             bool bEnablePunchHolesRemoval = false;
 
-            Int32 iResIndex = System.Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
+            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
             string strScanSource = MainWindow.mySelf.m_strScanSettings_ScanSource[MainWindow.mySelf.m_intScanSettings_ScanSource];
 
             // When true, punch-hole removal is forced off. && binds tighter than ||, so this reads
@@ -1834,7 +1833,7 @@ namespace ADF2Setting
         private void vSetDocumentOrientation()
         {
             int i;
-            Int32 iResIndex = System.Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
+            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
 
             // At 100 dpi the text-orientation-detection entry is hidden. A selection on it falls
             // back to index 0.
