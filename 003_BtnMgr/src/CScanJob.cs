@@ -110,8 +110,8 @@ namespace BtnMgr
         /// <summary>
         /// The settings of the button's destination, by the names of the m_strScanTo_* fields:
         /// each is the key of the destination's prefix (PDF_SavePath for PDF). The file type is
-        /// the FileTypeIdx-th word of FileTypeContent; Print and BCR have none and take JPEG
-        /// pages. OCR always reads text, so its language is always used.
+        /// the FileTypeIdx-th word of FileTypeContent, JPEG where the file has none. OCR always
+        /// reads text, so its language is always used.
         /// </summary>
         private static Dictionary<string, string> GetScanTo(IDictionary<string, string> button)
         {

@@ -83,7 +83,7 @@ namespace ScannerSuite.Tests
             Assert.Equal("Spanish", job["SearchableLang"]);
             Assert.Equal("PDF(*.pdf)", job["FileType"]);
 
-            // Print keeps no file type: it prints JPEG pages saved in its own folder.
+            // Print starts on JPEG, its first file type: it prints JPEG pages saved in its own folder.
             job = Job(ButtonSettings("ScanTo", "Print", "Print_SavePath", @"C:\Print", "ScanModeIdx", "3", "SpiScanSource", "0"));
             Assert.Equal("JPEG(*.jpg)", job["FileType"]);
             Assert.Equal(@"C:\Print", job["SavePath"]);
