@@ -555,6 +555,16 @@ namespace ADF2Setting
 			frameSetting.Navigate(page);
 		}
 
+		/// <summary>
+		/// A page of an earlier destination, brought back from the frame's journal, would write its
+		/// values into the current one, so the journal keeps none.
+		/// </summary>
+		private void frameSetting_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+		{
+			while (frameSetting.CanGoBack)
+				frameSetting.RemoveBackEntry();
+		}
+
 		private void btnOK_Click(object sender, RoutedEventArgs e)
 		{
 			vSaveSettings();
