@@ -621,11 +621,11 @@ namespace ADF2Setting
 		}
 
 		/// <summary>
-		/// The date part of a default file name, as the suite names a scan after its start time.
+		/// The date part of a default file name, as BtnMgr names a scan after its start time.
 		/// </summary>
 		internal string CurrentTimeToString()
 		{
-			return DateTime.Now.ToString("MMddyy-HHmmss");
+			return DateTime.Now.ToString("yyyyMMddHHmmss");
 		}
 	}
 }
