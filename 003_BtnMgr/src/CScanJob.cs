@@ -123,8 +123,9 @@ namespace BtnMgr
             scanTo["FileType"] = GetStringContentByIndex(GetSetting(button, strScanTo + "_FileTypeContent", "JPEG(*.jpg)"),
                 GetInt(GetSetting(button, strScanTo + "_FileTypeIdx", "0")));
             scanTo["SearchablePDF"] = strScanTo == "OCR" ? "1" : GetSetting(button, strScanTo + "_SearchablePDF", "0");
-            // GoogleDrive's key is spelt without the final e, as its CScanGlobal field is.
-            scanTo["OCRLanguage"] = GetSetting(button, strScanTo + (strScanTo == "GoogleDrive" ? "_OCRLanguag" : "_OCRLanguage"), "");
+            // GoogleDrive's key is spelt without the final e, and BCR's is BCR_Language, as their
+            // CScanGlobal fields are.
+            scanTo["OCRLanguage"] = GetSetting(button, strScanTo + (strScanTo == "GoogleDrive" ? "_OCRLanguag" : (strScanTo == "BCR" ? "_Language" : "_OCRLanguage")), "");
             scanTo["OpenAfterProcessingDone"] = GetSetting(button, strScanTo + "_OpenAfterProcessingDone", "0");
             scanTo["FileCompression"] = GetSetting(button, strScanTo + "_FileCompression", "1");
             return scanTo;

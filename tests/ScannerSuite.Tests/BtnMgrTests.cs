@@ -83,6 +83,10 @@ namespace ScannerSuite.Tests
             Assert.Equal("Spanish", job["SearchableLang"]);
             Assert.Equal("PDF(*.pdf)", job["FileType"]);
 
+            // BCR's language key is BCR_Language.
+            job = Job(ButtonSettings("ScanTo", "BCR", "BCR_Language", "German"));
+            Assert.Equal("German", job["SearchableLang"]);
+
             // Print starts on JPEG, its first file type: it prints JPEG pages saved in its own folder.
             job = Job(ButtonSettings("ScanTo", "Print", "Print_SavePath", @"C:\Print", "ScanModeIdx", "3", "SpiScanSource", "0"));
             Assert.Equal("JPEG(*.jpg)", job["FileType"]);
