@@ -583,12 +583,15 @@ namespace ADF2Setting
 
 		/// <summary>
 		/// BtnMgr waits for WM_USER+1 to refresh the button from the file and scan again. Its
-		/// window title is BtnMgr.ini [Info] Model.
+		/// window title is BtnMgr.ini [Info] Model. Nothing is posted when no button file was
+		/// loaded, nor without a Model, as an empty title matches any untitled window.
 		/// </summary>
 		private void Window_Closed(object sender, EventArgs e)
 		{
 			StringBuilder temp = new StringBuilder(255);
 			GetPrivateProfileString("Info", "Model", "", temp, 255, m_strAppPath + "BtnMgr.ini");
+			if (args.Length == 0 || temp.Length == 0)
+				return;
 			IntPtr hWnd = FindWindow(null, temp.ToString());
 			if (hWnd != IntPtr.Zero)
 				PostMessage(hWnd, WM_USER + 1, IntPtr.Zero, IntPtr.Zero);
