@@ -555,6 +555,16 @@ namespace ADF2Setting
 			frameSetting.Navigate(page);
 		}
 
+		/// <summary>
+		/// A page of an earlier destination, brought back from the frame's journal, would write its
+		/// values into the current one, so the journal keeps none.
+		/// </summary>
+		private void frameSetting_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+		{
+			while (frameSetting.CanGoBack)
+				frameSetting.RemoveBackEntry();
+		}
+
 		private void btnOK_Click(object sender, RoutedEventArgs e)
 		{
 			vSaveSettings();
@@ -573,12 +583,15 @@ namespace ADF2Setting
 
 		/// <summary>
 		/// BtnMgr waits for WM_USER+1 to refresh the button from the file and scan again. Its
-		/// window title is BtnMgr.ini [Info] Model.
+		/// window title is BtnMgr.ini [Info] Model. Nothing is posted when no button file was
+		/// loaded, nor without a Model, as an empty title matches any untitled window.
 		/// </summary>
 		private void Window_Closed(object sender, EventArgs e)
 		{
 			StringBuilder temp = new StringBuilder(255);
 			GetPrivateProfileString("Info", "Model", "", temp, 255, m_strAppPath + "BtnMgr.ini");
+			if (args.Length == 0 || temp.Length == 0)
+				return;
 			IntPtr hWnd = FindWindow(null, temp.ToString());
 			if (hWnd != IntPtr.Zero)
 				PostMessage(hWnd, WM_USER + 1, IntPtr.Zero, IntPtr.Zero);
@@ -611,11 +624,11 @@ namespace ADF2Setting
 		}
 
 		/// <summary>
-		/// The date part of a default file name, as the suite names a scan after its start time.
+		/// The date part of a default file name, as BtnMgr names a scan after its start time.
 		/// </summary>
 		internal string CurrentTimeToString()
 		{
-			return DateTime.Now.ToString("MMddyy-HHmmss");
+			return DateTime.Now.ToString("yyyyMMddHHmmss");
 		}
 	}
 }

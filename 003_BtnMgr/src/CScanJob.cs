@@ -110,8 +110,8 @@ namespace BtnMgr
         /// <summary>
         /// The settings of the button's destination, by the names of the m_strScanTo_* fields:
         /// each is the key of the destination's prefix (PDF_SavePath for PDF). The file type is
-        /// the FileTypeIdx-th word of FileTypeContent; Print and BCR have none and take JPEG
-        /// pages. OCR always reads text, so its language is always used.
+        /// the FileTypeIdx-th word of FileTypeContent, JPEG where the file has none. OCR always
+        /// reads text, so its language is always used.
         /// </summary>
         private static Dictionary<string, string> GetScanTo(IDictionary<string, string> button)
         {
@@ -123,8 +123,9 @@ namespace BtnMgr
             scanTo["FileType"] = GetStringContentByIndex(GetSetting(button, strScanTo + "_FileTypeContent", "JPEG(*.jpg)"),
                 GetInt(GetSetting(button, strScanTo + "_FileTypeIdx", "0")));
             scanTo["SearchablePDF"] = strScanTo == "OCR" ? "1" : GetSetting(button, strScanTo + "_SearchablePDF", "0");
-            // GoogleDrive's key is spelt without the final e, as its CScanGlobal field is.
-            scanTo["OCRLanguage"] = GetSetting(button, strScanTo + (strScanTo == "GoogleDrive" ? "_OCRLanguag" : "_OCRLanguage"), "");
+            // GoogleDrive's key is spelt without the final e, and BCR's is BCR_Language, as their
+            // CScanGlobal fields are.
+            scanTo["OCRLanguage"] = GetSetting(button, strScanTo + (strScanTo == "GoogleDrive" ? "_OCRLanguag" : (strScanTo == "BCR" ? "_Language" : "_OCRLanguage")), "");
             scanTo["OpenAfterProcessingDone"] = GetSetting(button, strScanTo + "_OpenAfterProcessingDone", "0");
             scanTo["FileCompression"] = GetSetting(button, strScanTo + "_FileCompression", "1");
             return scanTo;
