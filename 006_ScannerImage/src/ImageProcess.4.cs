@@ -406,7 +406,6 @@ namespace ScannerImage
             int aG0 = 0;
             int aR0 = 0;
 
-            int s = 0;
             
 
             System.Drawing.Imaging.BitmapData inputData =
@@ -430,30 +429,12 @@ namespace ScannerImage
                     aR0 = *(pPixel - 1);
 
                     if (aB0 <= nThreshhold && aG0 <= nThreshhold && aR0 <= nThreshhold)
-                    {
-                        // s counts every dark pixel seen across all scans and is never reset, so
-                        // it is a running total rather than a position.
-                        s++;
-                        return true;
-                    }
-
-                    return false;
-                };
-
-
-            Func<int, int, bool> isBlackEx1 = (xInput, yInput) =>
-                {
-                    byte* pPixel = pdata + yInput * inputStride + xInput * 3;
-
-                    aB0 = *(pPixel - 3);
-                    aG0 = *(pPixel - 2);
-                    aR0 = *(pPixel - 1);
-
-                    if (aB0 == nThreshhold && aG0 == nThreshhold && aR0 <= nThreshhold)
                         return true;
 
                     return false;
                 };
+
+
 
             Func<int, int, bool> isBlackEx2 = (xInput, yInput) =>
                 {
@@ -464,19 +445,6 @@ namespace ScannerImage
                     aR0 = *(pPixel - 1);
 
                     if (aB0 >= nThreshhold && aG0 >= nThreshhold && aR0 > nThreshhold)
-                        return true;
-
-                    return false;
-                };
-            Func<int, int, bool> isBlackEx3 = (xInput, yInput) =>
-                {
-                    byte* pPixel = pdata + yInput * inputStride + xInput * 3;
-
-                    aB0 = *(pPixel - 3);
-                    aG0 = *(pPixel - 2);
-                    aR0 = *(pPixel - 1);
-
-                    if (aB0 != nThreshhold && aG0 != nThreshhold && aR0 > nThreshhold)
                         return true;
 
                     return false;
@@ -592,7 +560,6 @@ namespace ScannerImage
             int aG0 = 0;
             int aR0 = 0;
 
-            int s = 0;
 
 
             System.Drawing.Imaging.BitmapData inputData =
@@ -614,28 +581,12 @@ namespace ScannerImage
                     aR0 = *(pPixel - 1);
 
                     if (aB0 <= nThreshhold && aG0 <= nThreshhold && aR0 <= nThreshhold)
-                    {
-                        s++;
-                        return true;
-                    }
-
-                    return false;
-                };
-
-
-            Func<int, int, bool> isWhiteEx1 = (xInput, yInput) =>
-                {
-                    byte* pPixel = pdata + yInput * inputStride + xInput * 3;
-
-                    aB0 = *(pPixel - 3);
-                    aG0 = *(pPixel - 2);
-                    aR0 = *(pPixel - 1);
-
-                    if (aB0 == nThreshhold && aG0 == nThreshhold && aR0 <= nThreshhold)
                         return true;
 
                     return false;
                 };
+
+
 
             Func<int, int, bool> isWhiteEx2 = (xInput, yInput) =>
                 {
@@ -646,19 +597,6 @@ namespace ScannerImage
                     aR0 = *(pPixel - 1);
 
                     if (aB0 >= nThreshhold && aG0 >= nThreshhold && aR0 > nThreshhold)
-                        return true;
-
-                    return false;
-                };
-            Func<int, int, bool> isWhiteEx3 = (xInput, yInput) =>
-                {
-                    byte* pPixel = pdata + yInput * inputStride + xInput * 3;
-
-                    aB0 = *(pPixel - 3);
-                    aG0 = *(pPixel - 2);
-                    aR0 = *(pPixel - 1);
-
-                    if (aB0 != nThreshhold && aG0 != nThreshhold && aR0 > nThreshhold)
                         return true;
 
                     return false;
@@ -690,8 +628,6 @@ namespace ScannerImage
                         // beyond.
                         if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x + 1, y)))
                         {
-
-
                                 nLeftMatrix[y] = x;
                                 break;
                           
@@ -723,8 +659,6 @@ namespace ScannerImage
                     {
                         if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x - 1, y)))
                         {
-                            
-                            
                             nRightMatrix[y] = x;
                             break;
                         }
