@@ -239,19 +239,28 @@ namespace BtnMgr
         }
 
         /// <summary>
-        /// Reads BelleRex's [Out] into m_strOutFileList and stores the next file-name serial in
-        /// the button file, so the next job does not reuse this job's names.
+        /// Reads BelleRex's [Out] into m_strOutFileList and its processed pages ([Proc], one image
+        /// file each) into m_strImgProcFileList, and stores the next file-name serial in the button
+        /// file, so the next job does not reuse this job's names.
         /// </summary>
         public void ReadOutFiles(string strButtonIni)
         {
             StringBuilder strBuilder = new StringBuilder(255);
             int nOutFileCount = GetPrivateProfileInt("Info", "OutFileCount", 0, CScanGlobal.m_strProcIniDst);
+            int nProcFileCount = GetPrivateProfileInt("Info", "ProcFileCount", 0, CScanGlobal.m_strProcIniDst);
 
             CScanGlobal.m_strOutFileList.Clear();
             for (int i = 1; i <= nOutFileCount; i++)
             {
                 GetPrivateProfileString("Out", i.ToString(), "", strBuilder, 255, CScanGlobal.m_strProcIniDst);
                 CScanGlobal.m_strOutFileList.Add(strBuilder.ToString());
+            }
+
+            CScanGlobal.m_strImgProcFileList.Clear();
+            for (int i = 1; i <= nProcFileCount; i++)
+            {
+                GetPrivateProfileString("Proc", i.ToString(), "", strBuilder, 255, CScanGlobal.m_strProcIniDst);
+                CScanGlobal.m_strImgProcFileList.Add(strBuilder.ToString());
             }
 
             // BelleRex gives each separate page file the next serial and a single-file output
@@ -282,7 +291,8 @@ namespace BtnMgr
                 case "BCR":
                     return Process.Start(CScanGlobal.m_strBCR_ApplicationPath, JoinFiles(files));
                 case "Print":
-                    PrintFiles(files, CScanGlobal.m_strPrint_Printer, CScanGlobal.m_nMaxPrintPage);
+                    // The saved file may be a PDF or a Multi-TIFF, so the processed pages are printed.
+                    PrintFiles(CScanGlobal.m_strImgProcFileList, CScanGlobal.m_strPrint_Printer, CScanGlobal.m_nMaxPrintPage);
                     break;
                 default:
                     // Folder, PDF, OCR, Dropbox and GoogleDrive: the files are already in SavePath.
@@ -305,7 +315,7 @@ namespace BtnMgr
         }
 
         /// <summary>
-        /// Prints one file a page on strPrinter (the default printer when empty), each fitted
+        /// Prints one image file a page on strPrinter (the default printer when empty), each fitted
         /// into the page margins, and at most nMaxPages pages.
         /// </summary>
         private static void PrintFiles(List<string> files, string strPrinter, int nMaxPages)
