@@ -245,23 +245,8 @@ namespace BtnMgr
         /// </summary>
         public void ReadOutFiles(string strButtonIni)
         {
-            StringBuilder strBuilder = new StringBuilder(255);
-            int nOutFileCount = GetPrivateProfileInt("Info", "OutFileCount", 0, CScanGlobal.m_strProcIniDst);
-            int nProcFileCount = GetPrivateProfileInt("Info", "ProcFileCount", 0, CScanGlobal.m_strProcIniDst);
-
-            CScanGlobal.m_strOutFileList.Clear();
-            for (int i = 1; i <= nOutFileCount; i++)
-            {
-                GetPrivateProfileString("Out", i.ToString(), "", strBuilder, 255, CScanGlobal.m_strProcIniDst);
-                CScanGlobal.m_strOutFileList.Add(strBuilder.ToString());
-            }
-
-            CScanGlobal.m_strImgProcFileList.Clear();
-            for (int i = 1; i <= nProcFileCount; i++)
-            {
-                GetPrivateProfileString("Proc", i.ToString(), "", strBuilder, 255, CScanGlobal.m_strProcIniDst);
-                CScanGlobal.m_strImgProcFileList.Add(strBuilder.ToString());
-            }
+            int nOutFileCount = ReadFileList("Out", "OutFileCount", CScanGlobal.m_strOutFileList);
+            ReadFileList("Proc", "ProcFileCount", CScanGlobal.m_strImgProcFileList);
 
             // BelleRex gives each separate page file the next serial and a single-file output
             // (PDF, Multi-TIFF, OCR) the first one, so the next job starts one past the files
@@ -271,6 +256,24 @@ namespace BtnMgr
                 CScanGlobal.m_nCustomFilenameStartSerialNum += nOutFileCount;
                 WritePrivateProfileString("ScanTo", "CustomFilenameStartSerialNum", CScanGlobal.m_nCustomFilenameStartSerialNum.ToString(), strButtonIni);
             }
+        }
+
+        /// <summary>
+        /// Fills files with the entries 1..[Info] strCountKey of Proc.ini's section strSection and
+        /// returns their count.
+        /// </summary>
+        private static int ReadFileList(string strSection, string strCountKey, List<string> files)
+        {
+            StringBuilder strBuilder = new StringBuilder(255);
+            int nCount = GetPrivateProfileInt("Info", strCountKey, 0, CScanGlobal.m_strProcIniDst);
+
+            files.Clear();
+            for (int i = 1; i <= nCount; i++)
+            {
+                GetPrivateProfileString(strSection, i.ToString(), "", strBuilder, 255, CScanGlobal.m_strProcIniDst);
+                files.Add(strBuilder.ToString());
+            }
+            return nCount;
         }
 
         /// <summary>
