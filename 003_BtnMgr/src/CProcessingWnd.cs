@@ -57,7 +57,7 @@ namespace BtnMgr
         {
             // Must run before any FindResource call. Otherwise the "Str_" keys are not in this
             // window's resources and FindResource throws.
-            LoadLanguage();
+            LoadLanguage(Resources);
 
             Title = (string)FindResource("Str_Scan_to") + " " + m_strTitle;
 
@@ -79,7 +79,7 @@ namespace BtnMgr
         /// Merges the dictionary named by Settings/Lang, for example "de" loads "de.xaml". If that
         /// fails to load, it falls back to "en.xaml". If both fail, the resources stay unchanged.
         /// </summary>
-        private void LoadLanguage()
+        internal static void LoadLanguage(ResourceDictionary resources)
         {
             ResourceDictionary lang_dict = null;
             string strTemp;
@@ -104,13 +104,13 @@ namespace BtnMgr
 
             if (lang_dict != null)
             {
-                if (this.Resources.MergedDictionaries.Count > 0)
+                if (resources.MergedDictionaries.Count > 0)
                 {
                     // Removes any previously merged dictionary, so only one language supplies the
                     // "Str_" keys.
-                    this.Resources.MergedDictionaries.Clear();
+                    resources.MergedDictionaries.Clear();
                 }
-                this.Resources.MergedDictionaries.Add(lang_dict);
+                resources.MergedDictionaries.Add(lang_dict);
             }
             else
             {
@@ -126,11 +126,11 @@ namespace BtnMgr
 
                 if (lang_dict != null)
                 {
-                    if (this.Resources.MergedDictionaries.Count > 0)
+                    if (resources.MergedDictionaries.Count > 0)
                     {
-                        this.Resources.MergedDictionaries.Clear();
+                        resources.MergedDictionaries.Clear();
                     }
-                    this.Resources.MergedDictionaries.Add(lang_dict);
+                    resources.MergedDictionaries.Add(lang_dict);
                 }
             }
         }

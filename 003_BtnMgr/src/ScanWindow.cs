@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
-using System.Text;
 using System.Threading;
 using System.Windows;
-using System.Runtime.InteropServices;
 
 namespace BtnMgr
 {
@@ -29,10 +27,6 @@ namespace BtnMgr
         /// </summary>
         private bool m_bJobEnded;
 
-        // kernel32.dll DllImport
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(String section, String key, String def, StringBuilder retVal, int size, String filePath);
-
         // ScanWindow
         public ScanWindow(string strButtonIni)
         {
@@ -46,7 +40,7 @@ namespace BtnMgr
         {
             CScanGlobal.scanWindow = this;
 
-            LoadLanguage();
+            CProcessingWnd.LoadLanguage(Resources);
 
             m_ScanJob = new CScanJob();
             m_ScanJob.LoadButtonIni(m_strButtonIni);
@@ -90,32 +84,6 @@ namespace BtnMgr
 
             CScanGlobal.mainWindow.m_bIgnore1stTimerButton = true;
             CScanGlobal.mainWindow.m_timer_Main_Create();
-        }
-
-        /// <summary>
-        /// Same language loading as in CProcessingWnd: the Settings/Lang dictionary first, then
-        /// "en.xaml".
-        /// </summary>
-        private void LoadLanguage()
-        {
-            ResourceDictionary lang_dict = null;
-            StringBuilder sb = new StringBuilder(255);
-
-            GetPrivateProfileString("Settings", "Lang", "en", sb, 255, CScanGlobal.m_strLanguageIni);
-
-            foreach (string strLanguage in new string[] { sb.ToString(), "en" })
-            {
-                try
-                {
-                    lang_dict = (ResourceDictionary)System.Windows.Application.LoadComponent(new Uri(strLanguage + ".xaml", System.UriKind.Relative));
-                    this.Resources.MergedDictionaries.Clear();
-                    this.Resources.MergedDictionaries.Add(lang_dict);
-                    return;
-                }
-                catch
-                {
-                }
-            }
         }
 
         /// <summary>
