@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 
@@ -71,43 +70,13 @@ namespace ScannerImage
         }
 
         /// <summary>
-        /// The reduced copy for a black-background page: as CreateSmallImageForDeskew7, at most
-        /// 800 rows and never more than half the page, but the whole page is drawn, bottom rows
-        /// included, since the black backdrop at every edge is what the edge profiles look for.
+        /// The reduced copy for a black-background page: as CreateSmallImageForDeskew7, but the
+        /// whole page is drawn, bottom rows included, since the black backdrop at every edge is
+        /// what the edge profiles look for.
         /// </summary>
         public Bitmap CreateSmallImageForDeskew9(Bitmap bmp)
         {
-            try
-            {
-                iResolution = (int)bmp.HorizontalResolution;
-
-                int newH = 800;
-                if (bmp.Height <= newH << 1)
-                    newH = bmp.Height >> 1;
-
-                int nOrginalH = newH;
-                int nOrginalW = nOrginalH * bmp.Width / bmp.Height;
-
-                g_dbScaleRatio = (double)bmp.Height / nOrginalH;
-
-                m_nGapOfTopMost = (int)((iResolution * 0.15f) / g_dbScaleRatio); // 0.150 inch
-                m_nGapOfBottomMost = (int)((iResolution * 0.15f) / g_dbScaleRatio); // 0.150 inch
-
-                Bitmap tmpImage = new Bitmap(nOrginalW, nOrginalH, PixelFormat.Format24bppRgb);
-                using (Graphics g = Graphics.FromImage(tmpImage))
-                {
-                    g.DrawImage(bmp, new Rectangle(0, 0, nOrginalW, nOrginalH),
-                                     new Rectangle(0, 0, bmp.Width, bmp.Height),
-                                GraphicsUnit.Pixel);
-                }
-
-                return tmpImage;
-            }
-            catch (System.OutOfMemoryException exp)
-            {
-                Debug.WriteLine(exp.ToString());
-                return bmp;
-            }
+            return CreateSmallImageForDeskew7(bmp, 0);
         }
     }
 }

@@ -238,7 +238,7 @@ namespace ScannerImage
             }
         }
 
-        public Bitmap CreateSmallImageForDeskew7(Bitmap bmp)
+        public Bitmap CreateSmallImageForDeskew7(Bitmap bmp, int nSkippedRows = 2 * 4)
         {
             try
             {
@@ -256,11 +256,11 @@ namespace ScannerImage
                 int nOrginalH; nOrginalH = newH;
 
                 nOrginalW = nOrginalH * bmp.Width;
-                // The bottom 8 rows of the page are left out of both the drawn area and the scale
-                // ratio.
-                nOrginalW /= bmp.Height - 2 * 4;
+                // The bottom nSkippedRows rows of the page (8 unless given) are left out of both the
+                // drawn area and the scale ratio.
+                nOrginalW /= bmp.Height - nSkippedRows;
 
-                g_dbScaleRatio = (double)(bmp.Height - 2 * 4) / nOrginalH;
+                g_dbScaleRatio = (double)(bmp.Height - nSkippedRows) / nOrginalH;
 
                 m_nGapOfTopMost = (int)((iResolution * 0.15f) / g_dbScaleRatio); // 0.150 inch
                 m_nGapOfBottomMost = (int)((iResolution * 0.15f) / g_dbScaleRatio); // 0.150 inch
@@ -269,7 +269,7 @@ namespace ScannerImage
                 using (Graphics g = Graphics.FromImage(tmpImage))
                 {
                     g.DrawImage(bmp, new Rectangle(0, 0, nOrginalW, nOrginalH),
-                                         new Rectangle(0, 0, bmp.Width, bmp.Height - 2 * 4),
+                                         new Rectangle(0, 0, bmp.Width, bmp.Height - nSkippedRows),
                                     GraphicsUnit.Pixel);
                 }
 
