@@ -5,6 +5,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p bin
-for lib in nsOrientation nsIPfeature nsIPfeature_W; do
+for lib in nsOrientation nsIPfeature; do
     gcc -shared -fPIC -O2 -Wall -Werror -o "bin/lib$lib.so" "$lib.c"
 done
+# nsIPfeature_W.dll exports a subset of nsIPfeature.dll's names, so the one stand-in serves both.
+cp bin/libnsIPfeature.so bin/libnsIPfeature_W.so
