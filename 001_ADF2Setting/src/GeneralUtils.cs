@@ -191,7 +191,7 @@ namespace ADF2Setting
             index = Array.FindIndex<byte>(array, startIndex, count,
                   delegate (byte b)
                   {
-                      fidx = (b == pattern[fidx]) ? fidx + 1 : 0;
+                      fidx = (b == pattern[fidx]) ? fidx + 1 : ((b == pattern[0]) ? 1 : 0);
                       return (fidx == pattern.Length);
                   });
 
