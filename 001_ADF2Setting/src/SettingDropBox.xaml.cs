@@ -1573,7 +1573,7 @@ namespace ADF2Setting
         {
             int intCurrentIndex = cboApplication.SelectedIndex;
 
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
 
             System.Console.WriteLine("change Application {0:G}", intCurrentIndex);
         }
