@@ -1116,7 +1116,7 @@ namespace ADF2Setting
         private void cboApplication_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iItem = cboApplication.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change Application {0:G}", iItem);
         }
 
@@ -1246,7 +1246,7 @@ namespace ADF2Setting
             }
             else
             {
-                chkOpenAfterOCR.IsEnabled = true;
+                chkOpenAfterOCR.IsEnabled = strFileType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         }
 
