@@ -1151,7 +1151,7 @@ namespace ADF2Setting
         private void cboApplication_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iIdx = this.cboApplication.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_Application = this.cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((this.cboApplication.SelectedItem as ComboBoxItem)?.Content);
             Console.WriteLine("change Application {0:G}", iIdx);
         }
 
@@ -1164,12 +1164,12 @@ namespace ADF2Setting
             this.gridOcrWarning.Visibility = Visibility.Hidden;
             vSetScanSizeLongSheet();
             vSetSearchablePDF();
-            vSetOcrLanguage();
             vSetOpenAfterOCR();
             // Must run after vSetSearchablePDF and vSetOpenAfterOCR. For PDF/A those turn
             // searchable PDF off and may re-enable open-after, and this call forces both back on
             // and locks them.
             vSetManagerForPDFA();
+            vSetOcrLanguage();
             // Runs after vSetManagerForPDFA so it sees searchable PDF forced on for PDF/A and
             // leaves compression disabled.
             vSetFileCompression();
