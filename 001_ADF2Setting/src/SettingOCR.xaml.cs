@@ -1295,7 +1295,7 @@ namespace ADF2Setting
         private void cboApplication_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             int iSelectProg = cboApplication.SelectedIndex;
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = System.Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
             System.Console.WriteLine("change Application {0:G}", iSelectProg);
         }
         //-------------------File Type
