@@ -1460,7 +1460,7 @@ namespace ADF2Setting
         {
             int iChoice = cboApplication.SelectedIndex;
 
-            MainWindow.mySelf.m_strScanTo_Application = cboApplication.Text;
+            MainWindow.mySelf.m_strScanTo_Application = Convert.ToString((cboApplication.SelectedItem as ComboBoxItem)?.Content);
 
             Console.WriteLine("change Application {0:G}", iChoice);
         }
