@@ -34,15 +34,22 @@ namespace BelleRex
             StringBuilder szLangList;
             UInt16 wFilter = 0;
 
-            // These calls run on construction, so a missing or wrong-bitness fr12.dll throws here
-            // rather than at OCR_Execute.
-            GetName(szName);
-            // Called with null first to get the needed buffer length, then again to fill a buffer
-            // of that size.
-            nLangLength = LangList(null);
-            szLangList = new StringBuilder(nLangLength);
-            LangList(szLangList);
-            OutFilter(ref wFilter);
+            // These calls run on construction; a missing or wrong-bitness fr12.dll is left for
+            // OCR_IsInstall to report.
+            try
+            {
+                GetName(szName);
+                // Called with null first to get the needed buffer length, then again to fill a buffer
+                // of that size.
+                nLangLength = LangList(null);
+                szLangList = new StringBuilder(nLangLength);
+                LangList(szLangList);
+                OutFilter(ref wFilter);
+            }
+            catch (Exception ex)
+            {
+                ex.Message.ToString();
+            }
         }
 
         public bool OCR_Execute(int nSearchable, string strLang, string strSource, string strTarget, string strFormat)
