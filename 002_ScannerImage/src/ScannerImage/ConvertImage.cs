@@ -161,15 +161,26 @@ namespace ScannerImage
             return bmOrgGray;
         }
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public static System.Windows.Media.Imaging.BitmapSource ConvertBitmapToSource(Bitmap source)
         {
             // Converts through a GDI bitmap handle created by GetHbitmap. The result is a WPF
             // source with the same pixel size.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                           source.GetHbitmap(),
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                           hBitmap,
                            IntPtr.Zero,
                            System.Windows.Int32Rect.Empty,
                            BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
         public static Bitmap BitmapFromSource(System.Windows.Media.Imaging.BitmapSource bitmapsource)
         {
@@ -180,7 +191,10 @@ namespace ScannerImage
                 System.Windows.Media.Imaging.BitmapEncoder enc = new System.Windows.Media.Imaging.BmpBitmapEncoder();
                 enc.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new Bitmap(outStream);
+                using (Bitmap streamBitmap = new Bitmap(outStream))
+                {
+                    bitmap = new Bitmap(streamBitmap);
+                }
             }
             return bitmap;
         }
@@ -992,8 +1006,10 @@ namespace ScannerImage
         public void BMPConvertToDIB(string strBMPImagePath, ref byte[] hDIB)
         {
             // The bitmap built from the path is passed straight on for conversion.
-            Bitmap bm = new System.Drawing.Bitmap(strBMPImagePath);
-            hDIB = ConvertBitmap(bm);
+            using (Bitmap bm = new System.Drawing.Bitmap(strBMPImagePath))
+            {
+                hDIB = ConvertBitmap(bm);
+            }
            
         }
         private byte[] ConvertBitmap(Bitmap bitmap)
@@ -1188,8 +1204,8 @@ namespace ScannerImage
                 }
                 else
                 {
-                    // Each appended page is loaded from its own file, and that image must stay
-                    // readable until the TIFF is flushed.
+                    // Each appended page is loaded from its own file. SaveAdd writes it at once,
+                    // so it is released right afterwards.
                     System.Drawing.Image img = System.Drawing.Image.FromFile(srcfileName);
                     EncoderParameters myEncoderParameters = new EncoderParameters(2);
                     EncoderParameter myEncoderParameter = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
@@ -1197,6 +1213,8 @@ namespace ScannerImage
                     myEncoderParameters.Param[0] = myEncoderParameter2;
                     myEncoderParameters.Param[1] = myEncoderParameter;
                     m_tiff.SaveAdd(img, myEncoderParameters);
+                    img.Dispose();
+                    bmp.Dispose();
                 }
             }
             catch (Exception ex)
@@ -1283,9 +1301,9 @@ namespace ScannerImage
                 for (int x = 0; x < highcolor.Width; ++x)
                 {
                     // The source was locked as Format32bppArgb, so each pixel takes 4 bytes and
-                    // nsrc moves by 4 per pixel. This sums bytes 1, 2 and 3 of that group, which
-                    // gives a value from 0 to 765.
-                    value = data[nsrc + 1] + data[nsrc + 2] + data[nsrc + 3];
+                    // nsrc moves by 4 per pixel. This sums bytes 0, 1 and 2 (blue, green, red) of
+                    // that group, which gives a value from 0 to 765.
+                    value = data[nsrc] + data[nsrc + 1] + data[nsrc + 2];
                     if (value > threshold)
                         mask += (byte)revmask;
                     // After the eighth pixel (revmask has reached 1), the finished byte is stored
@@ -1311,6 +1329,8 @@ namespace ScannerImage
             // Stride times Height, which matches the locked buffer exactly.
             System.Runtime.InteropServices.Marshal.Copy(newdata, 0, dstData.Scan0, stride);
             bitonal.UnlockBits(dstData);
+            if (highcolor != original)
+                highcolor.Dispose();
             return bitonal;
         }
         public void SetJPEGCompressionLevel(int nLevel)
