@@ -218,7 +218,7 @@ namespace ScannerImage
 				AdjustBrightness(bmpAdjustBrightness, bmp2, 100);
 
 				BitmapData data = bmpAdjustBrightness.LockBits(new Rectangle(0, 0, bmpAdjustBrightness.Width, bmpAdjustBrightness.Height),
-				   ImageLockMode.ReadOnly, bmpAdjustBrightness.PixelFormat);
+				   ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
 				int stride = data.Stride;
 				IntPtr Scan0 = data.Scan0;
@@ -326,7 +326,7 @@ namespace ScannerImage
 			AdjustBrightness(bmpAdjustBrightness, bmp2, 100);
 
 			BitmapData data = bmpAdjustBrightness.LockBits(new Rectangle(0, 0, bmpAdjustBrightness.Width, bmpAdjustBrightness.Height),
-				ImageLockMode.ReadOnly, bmpAdjustBrightness.PixelFormat);
+				ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
 			int stride = data.Stride;
 			IntPtr Scan0 = data.Scan0;
