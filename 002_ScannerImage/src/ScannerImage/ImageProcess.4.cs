@@ -907,9 +907,9 @@ namespace ScannerImage
             nCompCount = nRight - (nRight - nLeft) / 10;
             x = nStart;
 
-            // The loop bound here is nWidth - 1, not nCompCount. The nEnd reset inside the loop is
-            // what ends it.
-            while (nEnd < nWidth - 1)
+            // The loop bound here is nCompCount, as for the left and right passes. The nEnd reset
+            // inside the loop is what ends it.
+            while (nEnd < nCompCount - 1)
             {
                 nEnd = nRight - (nRight - nLeft) / 10;
 
@@ -926,7 +926,7 @@ namespace ScannerImage
             nEnd = nStart + 1;
             nCompCount = nRight - (nRight - nLeft) / 10;
             x = nStart;
-            while (nEnd < nWidth - 1)
+            while (nEnd < nCompCount - 1)
             {
                 nEnd = nRight - (nRight - nLeft) / 10;
 
