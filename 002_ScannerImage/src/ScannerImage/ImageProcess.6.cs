@@ -752,7 +752,7 @@ namespace ScannerImage
         #endregion IsBlack
         /// <summary>
         /// Rotates sourceBmp by degrees onto a canvas 10% larger in each direction, filled with
-        /// black. Example: 1000 x 800 becomes 1100 x 880 with deltaWidth = 100. The source bitmap
+        /// black. Example: 1000 x 800 becomes 1100 x 880. The source bitmap
         /// is disposed here, so callers must not use it afterwards.
         /// </summary>
         public Bitmap RotateImage(Bitmap sourceBmp, double degrees)
@@ -760,7 +760,6 @@ namespace ScannerImage
             int newWidth = (int)(sourceBmp.Width * 1.1);
             int newHeight = (int)(sourceBmp.Height * 1.1);
 
-            int deltaWidth = newWidth - sourceBmp.Width;
             Bitmap bmpRotateImg = new Bitmap(newWidth, newHeight);
             // Keeps the source DPI so that physical page size is unchanged when the image is saved
             // or placed.
@@ -772,10 +771,11 @@ namespace ScannerImage
                 // 黒で塗りつぶす
                 g.FillRectangle(System.Drawing.Brushes.Black, 0, 0, newWidth, newHeight);
                 // RotateTransform turns about the canvas origin at the top-left, not the centre.
-                // The image is drawn deltaWidth to the right so that part of the rotated page
-                // stays on the canvas. Areas the image does not cover stay black.
+                // The origin is first moved to the canvas centre and the image is drawn centred on
+                // it, so the page turns about its middle. Areas the image does not cover stay black.
+                g.TranslateTransform(newWidth / 2f, newHeight / 2f);
                 g.RotateTransform((float)degrees);
-                g.DrawImage(sourceBmp, deltaWidth, 0);
+                g.DrawImage(sourceBmp, -sourceBmp.Width / 2f, -sourceBmp.Height / 2f);
             }
             finally
             {
