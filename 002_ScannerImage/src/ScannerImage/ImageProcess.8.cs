@@ -58,10 +58,10 @@ namespace ScannerImage
             if (grayscale == true)
             {
                 float blue = 0;
-                // Walks the buffer in steps of 3 across row padding too, so when Stride is larger
-                // than Width*3 the triplets drift off pixel boundaries on later rows; the last
-                // triplet is skipped because of the k + 3 test.
-                for (int k = 0; k + 3 < inPixelBuffer.Length; k += 3)
+                // Walks each row in steps of 3 up to Width*3, so the row padding is skipped and
+                // the triplets stay on pixel boundaries.
+                for (int y = 0; y < inBitmapData.Height; y++)
+                for (int k = y * inBitmapData.Stride; k < y * inBitmapData.Stride + inBitmapData.Width * 3; k += 3)
                 {
                     // Weights .11/.59/.30 apply to B, G, R in that order because Format24bppRgb
                     // stores bytes as blue, green, red. Example: B=100, G=200, R=50 gives 11 + 118
@@ -178,9 +178,8 @@ namespace ScannerImage
                 }
             }
 
-            // The result takes the source PixelFormat but is locked as 24bpp, so GDI+ converts on
-            // unlock when the source is another format.
-            Bitmap resultImage = new Bitmap(sourceBitmap.Width, sourceBitmap.Height, sourceBitmap.PixelFormat);
+            // The result is created and locked as 24bpp, matching the layout of the output buffer.
+            Bitmap resultImage = new Bitmap(sourceBitmap.Width, sourceBitmap.Height, PixelFormat.Format24bppRgb);
 
             BitmapData resultData = resultImage.LockBits(new Rectangle(0, 0,
                                                 resultImage.Width, resultImage.Height),
