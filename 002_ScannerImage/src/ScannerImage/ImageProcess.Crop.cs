@@ -102,27 +102,50 @@ namespace ScannerImage
                 // above failed, destBmp is null and the file on disk stays as it was.
                 if (null != destBmp)
                 {
-                    if (System.IO.File.Exists(strSrcFile))
+                    string strTmpFile = strSrcFile + ".tmp";
+                    try
                     {
-                        System.IO.File.Delete(strSrcFile);
-                    }
-                    Debug.WriteLine("File Delete 4: " + strSrcFile);
-                    // The scan resolution is stamped on the output, so the saved file reports the
-                    // requested dpi and not the source's dpi.
-                    destBmp.SetResolution(resolution, resolution);
+                        // The scan resolution is stamped on the output, so the saved file reports the
+                        // requested dpi and not the source's dpi.
+                        destBmp.SetResolution(resolution, resolution);
 
-                    //index image
-                    if (scanColorMode == 1)
-                    {
-                        // Mode 1 (8bpp) is written through the PNG codec with explicit encoder
-                        // parameters, not through bmpImgFormat.
-                        destBmp.Save(strSrcFile, GetPngCodecInfo(), GetEncoderParameters());
+                        //index image
+                        if (scanColorMode == 1)
+                        {
+                            // Mode 1 (8bpp) is written through the PNG codec with explicit encoder
+                            // parameters, not through bmpImgFormat.
+                            destBmp.Save(strTmpFile, GetPngCodecInfo(), GetEncoderParameters());
+                        }
+                        else
+                        {
+                            destBmp.Save(strTmpFile, bmpImgFormat);
+                        }
+                        if (System.IO.File.Exists(strSrcFile))
+                        {
+                            System.IO.File.Delete(strSrcFile);
+                        }
+                        Debug.WriteLine("File Delete 4: " + strSrcFile);
+                        System.IO.File.Move(strTmpFile, strSrcFile);
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        destBmp.Save(strSrcFile, bmpImgFormat);
+                        Debug.WriteLine("Large Scale Save failed(Exception):{0}", ex.Message);
+                        ret = -2;
+                        try
+                        {
+                            if (System.IO.File.Exists(strSrcFile) && System.IO.File.Exists(strTmpFile))
+                            {
+                                System.IO.File.Delete(strTmpFile);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
-                    destBmp.Dispose();
+                    finally
+                    {
+                        destBmp.Dispose();
+                    }
                 }
             }
             // 0 means the file was replaced. Negative values mean it was left unchanged.
@@ -295,7 +318,7 @@ namespace ScannerImage
                             }
                             bRet = false;
 
-                            if (!IsTopShadow_noForLoop(c, j))
+                            if (j + 2 >= nHeight || !IsTopShadow_noForLoop(c, j))
                             {
                                 hy = j;
                                 return false;
@@ -765,14 +788,14 @@ namespace ScannerImage
                 bottommost = b;
             }
             // A bottom edge more than 20 rows above the image bottom is rejected. In that case
-            // bottommost becomes 0, while g_cBottom.nY records the last row.
+            // bottommost falls back to the last row, which g_cBottom.nY also records.
             if (bottommost > bmp.Height - 20)
             {
                 g_cBottom.nY = bottommost;
             }
             else
             {
-                bottommost = 0;
+                bottommost = bmp.Height - 1;
                 g_cBottom.nY = bmp.Height - 1;
             }
             leftmost = 0;
