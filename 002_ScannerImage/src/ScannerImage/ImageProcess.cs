@@ -1017,6 +1017,7 @@ namespace ScannerImage
                     int right = 0;
                     bmpCroped = CreateSmallImage(bmp);
 
+                    nDarkWeightedValue = 40;
                     if (bmp.PixelFormat == PixelFormat.Format1bppIndexed)
                         nDarkWeightedValue = 5;
                     bmpCroped = CaculateCropPosColor(bmpCroped, nDarkWeightedValue, ref top, ref bottom, ref left, ref right);                    
