@@ -94,28 +94,45 @@ namespace ScannerImage
                 // leaves the original file in place.
                 if (bmpOut != null)
                 {
-                    // The original is deleted before the save, so if Save throws here the file is
-                    // gone and the exception leaves this method.
-                    if (File.Exists(strSrcFile))
+                    // The converted image is written to a temporary file first, and the original
+                    // is deleted only after that save succeeded.
+                    string strTmpFile = strSrcFile + ".tmp";
+                    try
                     {
-                        System.IO.File.Delete(strSrcFile);
-                    }
-                    Debug.WriteLine("File Delete 4: " + strSrcFile);
+                        // Only the stored DPI metadata changes, here to the requested resolution, for
+                        // example 2400 x 2400 DPI, while the pixel data is left as it is.
+                        bmpOut.SetResolution(resolution, resolution);
+                        // Mode 1 takes the PNG codec path with encoder parameters, while the other
+                        // modes use the format chosen above.
+                        if (scanColorMode == 1)
+                        {
+                            bmpOut.Save(strTmpFile, GetPngCodecInfo(), GetEncoderParameters());
+                        }
+                        else
+                        {
+                            bmpOut.Save(strTmpFile, largeFormat);
+                        }
 
-                    // Only the stored DPI metadata changes, here to the requested resolution, for
-                    // example 2400 x 2400 DPI, while the pixel data is left as it is.
-                    bmpOut.SetResolution(resolution, resolution);
-                    // Mode 1 takes the PNG codec path with encoder parameters, while the other
-                    // modes use the format chosen above.
-                    if (scanColorMode == 1)
-                    {
-                        bmpOut.Save(strSrcFile, GetPngCodecInfo(), GetEncoderParameters());
+                        if (File.Exists(strSrcFile))
+                        {
+                            System.IO.File.Delete(strSrcFile);
+                        }
+                        Debug.WriteLine("File Delete 4: " + strSrcFile);
+                        File.Move(strTmpFile, strSrcFile);
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        bmpOut.Save(strSrcFile, largeFormat);
+                        Debug.WriteLine("Large Scale Conversion failed(Exception):{0}", ex.Message);
+                        mRet = -2;
+                        if (File.Exists(strSrcFile) && File.Exists(strTmpFile))
+                        {
+                            try { File.Delete(strTmpFile); } catch (Exception) { }
+                        }
                     }
-                    bmpOut.Dispose();
+                    finally
+                    {
+                        bmpOut.Dispose();
+                    }
                 }
             }
 
@@ -142,10 +159,10 @@ namespace ScannerImage
             // row below or two rows below. This is used as the sign of a shadow under an edge.
             Func<int, int, bool> IsTopShadow_noForLoop = (x, y) =>
             {
-                if ((((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride] > ((byte*)(void*)Scan0)[x * 3 + (y + 1) * bmpData.Stride]
+                if ((y + 1 < height && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride] > ((byte*)(void*)Scan0)[x * 3 + (y + 1) * bmpData.Stride]
                       && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride + 1] > ((byte*)(void*)Scan0)[x * 3 + (y + 1) * bmpData.Stride + 1]
                       && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride + 2] > ((byte*)(void*)Scan0)[x * 3 + (y + 1) * bmpData.Stride + 2])
-                    || (((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride] > ((byte*)(void*)Scan0)[x * 3 + (y + 2) * bmpData.Stride]
+                    || (y + 2 < height && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride] > ((byte*)(void*)Scan0)[x * 3 + (y + 2) * bmpData.Stride]
                       && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride + 1] > ((byte*)(void*)Scan0)[x * 3 + (y + 2) * bmpData.Stride + 1]
                       && ((byte*)(void*)Scan0)[x * 3 + y * bmpData.Stride + 2] > ((byte*)(void*)Scan0)[x * 3 + (y + 2) * bmpData.Stride + 2]))
                 {
