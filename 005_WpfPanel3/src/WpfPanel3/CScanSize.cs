@@ -475,15 +475,15 @@ namespace WpfPanel3
                     h = m_dbLegalDisplayH;
                     break;
 
-                // Only the position of the drawn rectangle survives; its width and height are
-                // replaced below by the A4 size. Without a preview UI this case keeps the full
+                // The drawn rectangle keeps its position and size, capped below; before a frame
+                // is drawn it starts at the A4 size. Without a preview UI this case keeps the full
                 // image size, capped below.
                 case "Custom":
                     if (Prescan.previewUI != null)
                     {
-                        w = m_dbA4DisplayW;
-                        h = m_dbA4DisplayH;
                         rc = Prescan.previewUI.GetCurrentCropRect();
+                        w = (rc.Width > 0) ? rc.Width : m_dbA4DisplayW;
+                        h = (rc.Height > 0) ? rc.Height : m_dbA4DisplayH;
                     }
                     break;
 
