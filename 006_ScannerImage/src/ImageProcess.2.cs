@@ -61,7 +61,7 @@ namespace ScannerImage
                  {
                      // Samples every second pixel from 6 to 54, which gives 25 samples. Each
                      // sample is R+G+B, so it ranges from 0 to 765.
-                     xPixel = pdata[j * 3 + 3 * 100 * xPixelNo] + pdata[j * 3 + 3 * 100 * xPixelNo + 1] + pdata[j * 3 + 3 * 100 * xPixelNo + 2];
+                     xPixel = pdata[j * 3 + inputData.Stride * xPixelNo] + pdata[j * 3 + inputData.Stride * xPixelNo + 1] + pdata[j * 3 + inputData.Stride * xPixelNo + 2];
 
                      // A sample counts as border when the sum is near black (below nthreshold*30)
                      // or near white (within nthreshold*30 of 765). One sample outside that band
@@ -119,10 +119,10 @@ namespace ScannerImage
                 for (int j = 6; j < 56; j = j + 2)//Caculate Pixel 6 - 55
                 {
                     // Column samples are taken 6 to 54 rows up from the bottom edge (Height - j),
-                    // with rows w*3 bytes apart.
-                    pixelValueR = pdata[xPixelNo * 3 + (bmp.Height - j) * w * 3];
-                    pixelValueG = pdata[xPixelNo * 3 + 1 + (bmp.Height - j) * w * 3];
-                    pixelValueB = pdata[xPixelNo * 3 + 2 + (bmp.Height - j) * w * 3];
+                    // with rows one stride apart.
+                    pixelValueR = pdata[xPixelNo * 3 + (bmp.Height - j) * inputData.Stride];
+                    pixelValueG = pdata[xPixelNo * 3 + 1 + (bmp.Height - j) * inputData.Stride];
+                    pixelValueB = pdata[xPixelNo * 3 + 2 + (bmp.Height - j) * inputData.Stride];
 
                     if ((pixelValueR + pixelValueG + pixelValueB) < nthreshold*3*10 || 765 - (pixelValueR + pixelValueG + pixelValueB) < nthreshold*3*10)
                     {
@@ -216,6 +216,7 @@ namespace ScannerImage
             // stored in avgR, avgG and avgB, which are shared with PixelIsWhiteXLine.
             Func<int, bool> PixelIsWhiteYLine = (int yPixelNo) =>
             {
+                avgR = 0; avgG = 0; avgB = 0;
                 for (int indexPixelNoToCheck = 6; indexPixelNoToCheck < 56; indexPixelNoToCheck = indexPixelNoToCheck + 2)
                 {
                     avgR = avgR + bmp.GetPixel(indexPixelNoToCheck, yPixelNo).R;
@@ -247,6 +248,7 @@ namespace ScannerImage
             // Checks column xPixelNo using 25 samples in rows 6 to 54.
             Func<int, bool> PixelIsWhiteXLine = (int xPixelNo) =>
             {
+                avgR = 0; avgG = 0; avgB = 0;
                 for (int indexPixelNoToCheck = 6; indexPixelNoToCheck < 56; indexPixelNoToCheck = indexPixelNoToCheck + 2)
                 {
 
@@ -441,9 +443,9 @@ namespace ScannerImage
             rightmost = rightmost * (m_srcBmp.Width - 4) / bmp.Width;
             topmost = topmost * (m_srcBmp.Height - 8) / bmp.Height;//use the position of white space to make a border,then delete it
 
-            // bottommost is changed only when both nested conditions hold. Otherwise it is used
-            // unscaled.
-            if (bottommost == bmp.Height - 1) if (bottommost == bmp.Height) bottommost = m_srcBmp.Height;
+            // bottommost takes the full source height when it is at or next to the last line.
+            // Otherwise it is scaled.
+            if (bottommost == bmp.Height - 1 || bottommost == bmp.Height) bottommost = m_srcBmp.Height;
                     else bottommost = bottommost * (m_srcBmp.Height - 8) / bmp.Height;
 
 
@@ -862,6 +864,11 @@ namespace ScannerImage
                             // bitmapInput was disposed inside ContrastAndBrightnessAndGamma, and
                             // only bitmapOutput remains.
                             bitmapOutput.Save(strDesFilePath + file.Name, System.Drawing.Imaging.ImageFormat.Jpeg);
+                            bitmapOutput.Dispose();
+                        }
+                        else
+                        {
+                            bitmapInput.Dispose();
                         }
                         input.Close();
                         input.Dispose();
@@ -965,6 +972,7 @@ namespace ScannerImage
                 // padding included, are copied in with the source stride.
                 Bitmap resultBitmap = new Bitmap(sourceBitmap.Width, sourceBitmap.Height,
                                 PixelFormat.Format8bppIndexed);
+                resultBitmap.Palette = sourceBitmap.Palette;
 
                 BitmapData resultData = resultBitmap.LockBits(new Rectangle(0, 0,
                                         resultBitmap.Width, resultBitmap.Height),
