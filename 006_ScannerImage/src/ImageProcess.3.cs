@@ -54,9 +54,9 @@ namespace ScannerImage
                 int nHeightNew = nWidthNew * nH / nW;
 
                 Bitmap bmp1 = new Bitmap(bmpOriginalALL, nWidthNew, nHeightNew);
-                // A new Bitmap with no format given is 32 bits per pixel, yet the loop below steps
-                // 3 bytes per pixel and takes the row padding as Stride minus Width * 3.
-                Bitmap bmpPixel = new Bitmap(bmp1.Width, bmp1.Height);
+                // The new Bitmap is 24 bits per pixel to match the loop below, which steps 3 bytes
+                // per pixel and takes the row padding as Stride minus Width * 3.
+                Bitmap bmpPixel = new Bitmap(bmp1.Width, bmp1.Height, PixelFormat.Format24bppRgb);
 
                 // Draws bmp1 into bmpPixel with 100/255 added to every colour channel, so dark
                 // pixels rise and bright ones clip at full scale.
@@ -214,7 +214,7 @@ namespace ScannerImage
             //get bitmap pixel values
             BitmapData data1 = bmpPixel.LockBits(
                 new Rectangle(0, 0, bmpPixel.Width, bmpPixel.Height),
-                ImageLockMode.ReadOnly, bmpPixel.PixelFormat);
+                ImageLockMode.ReadOnly, numBytes == 3 ? PixelFormat.Format24bppRgb : bmpPixel.PixelFormat);
 
             int nOffset = data1.Stride;
             IntPtr Scan01 = data1.Scan0;
