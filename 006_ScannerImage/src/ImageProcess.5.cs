@@ -191,7 +191,7 @@ namespace ScannerImage
             while (nEnd < nMatrixNum - 1)
             {
                 nEnd = nMatrixNum; // the run finders search below nEnd
-                GetSkewAngleFromRightMatrix(nMatrixFromRight, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cx - 2, cx / 2);
+                GetSkewAngleFromRightMatrix(nMatrixFromRight, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cx - 2, cx - 1);
                 nStart = nEnd + 1;
                 if (nCaculateNumMatrix[1] < nCalculateNum)
                 {
@@ -207,7 +207,7 @@ namespace ScannerImage
             while (nEnd < cx - 1)
             {
                 nEnd = cx; // the run finders search below nEnd
-                GetSkewAngleFromBottomMatrix(nMatrixFromBottom, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cy - 3, cy / 2);
+                GetSkewAngleFromBottomMatrix(nMatrixFromBottom, ref nStart, ref nEnd, ref dbAngle, ref nCalculateNum, cy - 3, cy - 1);
                 nStart = nEnd + 1;
                 if (nCaculateNumMatrix[3] < nCalculateNum)
                 {
@@ -385,7 +385,7 @@ namespace ScannerImage
         }
         /// <summary>
         /// This is the same run finder as the left one, but for the right edge. Samples equal to cx
-        /// / 2 count as gaps, and a sample at the right scan limit counts as a clipped edge.
+        /// - 1 count as gaps, and a sample at the right scan limit counts as a clipped edge.
         /// </summary>
         private static void GetSkewAngleFromRightMatrix(int[] nMatrix, ref int nStart, ref int nEnd, ref double dbSkewAngle, ref int nCaculateNum, int nRightMinValue, int nRightMaxValue)
         {
