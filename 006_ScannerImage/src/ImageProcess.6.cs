@@ -270,7 +270,7 @@ namespace ScannerImage
         {
             int result = 0;
 
-            BitmapData bitmapData = pBitmap.LockBits(new Rectangle(0, 0, pBitmap.Width, pBitmap.Height), ImageLockMode.ReadWrite, pBitmap.PixelFormat);
+            BitmapData bitmapData = pBitmap.LockBits(new Rectangle(0, 0, pBitmap.Width, pBitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
 
             BITMAPINFOHEADER pBitmapInfoHeader = new BITMAPINFOHEADER();
 
@@ -535,7 +535,10 @@ namespace ScannerImage
                 // unlocked only when it was created.
                 input.UnlockBits(inputData);
                 if (bReSize)
+                {
                     pImage.UnlockBits(pImageData);
+                    pImage.Dispose();
+                }
 
 
                 retImg.UnlockBits(retImageData);
