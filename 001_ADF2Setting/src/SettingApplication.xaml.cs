@@ -1854,7 +1854,7 @@ namespace ADF2Setting
             }
             else
             {
-                chkOpenAfterOCR.IsEnabled = true;
+                chkOpenAfterOCR.IsEnabled = strCurSelectType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         }
 

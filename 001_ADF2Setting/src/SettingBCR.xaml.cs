@@ -1237,7 +1237,7 @@ namespace ADF2Setting
             }
             else
             {
-                chkOpenAfterOCR.IsEnabled = true;
+                chkOpenAfterOCR.IsEnabled = strFileType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         }
         private void vSetOcrLanguage()

@@ -1274,7 +1274,7 @@ namespace ADF2Setting
             }
             else
             {
-                this.chkOpenAfterOCR.IsEnabled = true;
+                this.chkOpenAfterOCR.IsEnabled = strType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         }
 

@@ -1798,7 +1798,7 @@ namespace ADF2Setting
             }
             else
             {
-                chkOpenAfterOCR.IsEnabled = true;
+                chkOpenAfterOCR.IsEnabled = strFileType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         }
 

@@ -1606,7 +1606,7 @@ namespace ADF2Setting
             }
             else
             {
-                chkOpenAfterOCR.IsEnabled = true;
+                chkOpenAfterOCR.IsEnabled = strCurrentType.ToLower().Contains("pdf") && !MainWindow.mySelf.m_strScanTo_SearchablePDF.Equals("1");
             }
         } //end of pdf/a
 
