@@ -1729,8 +1729,8 @@ namespace ADF2Setting
             // preview.
             vSetScanSizeLongSheet();
             vSetSearchablePDF();
-            vSetOcrLanguage();
             vSetManagerForPDFA();
+            vSetOcrLanguage();
             vSetFileCompression();
 
             vSetFileSaveName();

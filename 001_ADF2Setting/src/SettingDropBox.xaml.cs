@@ -1599,11 +1599,10 @@ namespace ADF2Setting
             // these calls must keep this order.
             vSetSearchablePDF();
 
-            vSetOcrLanguage();
-
             vSetOpenAfterOCR();
             /* Is PDF and selected PDF/A ? Set PDFManager to open once */
             vSetManagerForPDFA();
+            vSetOcrLanguage();
 
             // Runs after the PDF/A step because it reads chkSearchablePDF.
             vSetFileCompression();

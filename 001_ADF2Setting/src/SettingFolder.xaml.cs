@@ -1131,12 +1131,12 @@ namespace ADF2Setting
             gridOcrWarning.Visibility = Visibility.Hidden;
             vSetScanSizeLongSheet();
             vSetSearchablePDF();
-            vSetOcrLanguage();
             vSetOpenAfterOCR();
             // Runs after vSetSearchablePDF and vSetOpenAfterOCR so that PDF/A can re-lock the
             // checkboxes those two have just unlocked or cleared. It also re-shows the OCR warning
             // that was hidden at the top of this handler.
             vSetManagerForPDFA();
+            vSetOcrLanguage();
             // Reads chkSearchablePDF, so it must come after vSetSearchablePDF, which may have just
             // cleared it.
             vSetFileCompression();

@@ -1484,11 +1484,11 @@ namespace ADF2Setting
 
             //according to pdf status
             vSetSearchablePDF();
-            vSetOcrLanguage();
             vSetOpenAfterOCR();
 
             // PDF/A manger
             vSetManagerForPDFA();
+            vSetOcrLanguage();
 
             vSetFileCompression();
             vSetFileSaveName();
