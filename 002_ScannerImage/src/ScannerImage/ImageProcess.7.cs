@@ -775,8 +775,8 @@ namespace ScannerImage
                 // Iterate pixels
                 for (int x = 0; x < width; x++)
                 {
-                    // Compute pixel brightness
-                    pixelTotal = sourceBuffer[sourceIndex + 1] + sourceBuffer[sourceIndex + 2] + sourceBuffer[sourceIndex + 3];
+                    // Compute pixel brightness from blue, green and red
+                    pixelTotal = sourceBuffer[sourceIndex] + sourceBuffer[sourceIndex + 1] + sourceBuffer[sourceIndex + 2];
                     if (pixelTotal > threshold)
                     {
                         destinationValue += (byte)pixelValue;
@@ -812,6 +812,8 @@ namespace ScannerImage
 
             // Unlock destination bitmap
             destination.UnlockBits(destinationData);
+            if (source != original)
+                source.Dispose();
 
             return destination;
 
