@@ -82,6 +82,10 @@ namespace ScannerSuite.Tests
             Bitmap dst = blank;
             Assert.Equal(1, Page(false, false, true).OneImageProcess(blank, ref dst));
             Assert.Null(dst);
+            // A blank grey name card is blank too.
+            Bitmap grey = TestPages.Plain(354, 216, Color.FromArgb(200, 200, 200));
+            dst = grey;
+            Assert.Equal(1, Page(false, false, true).OneImageProcess(grey, ref dst));
 
             Bitmap page = TestPages.Scan(Color.White, WhiteScan, 0, Point.Empty, 6);
             dst = page;
