@@ -1,8 +1,8 @@
 namespace ScannerImage.Processbasic
 {
     /// <summary>
-    /// Pixel tests of the convolution deskew (ImageProcess.5.cs), on a locked 24-bit buffer. As in
-    /// the edge-profile lambdas of ImageProcess.4.cs, the pixel read for position (x, y) is the one
+    /// Pixel tests of the convolution deskew (ImageProcess.SkewRuns.cs), on a locked 24-bit buffer. As in
+    /// the edge-profile lambdas of ImageProcess.SkewMatrix.cs, the pixel read for position (x, y) is the one
     /// a column to its left, and its channels are copied into aB0, aG0 and aR0.
     /// </summary>
     internal static class ImageProcessExtensions
