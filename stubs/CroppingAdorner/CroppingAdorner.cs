@@ -1,5 +1,5 @@
 // Stand-in for the third-party WPF crop-frame adorner DAP.Adorners.CroppingAdorner, which no
-// package registry serves. Written from its callers in 005_WpfPanel3 (PreviewUI): the
+// package registry serves. Written from its callers in WpfPanel3 (PreviewUI): the
 // (UIElement, Rect) constructor, ClippingRectangle, Fill and the CropChanged event. It draws the
 // frame on the adorned element, shades the area outside it with Fill, and lets the user resize the
 // frame by its corner handles; PreviewUI moves the frame itself by dragging inside it.

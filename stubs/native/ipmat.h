@@ -1,7 +1,7 @@
 /*
  * Stand-in support for nsIPfeature.dll and nsIPfeature_W.dll, the maker's image-analysis libraries,
  * which this repository cannot hold: the IP_MAT page matrix, field for field as the C# struct
- * ImageProcess.IP_MAT (002_ScannerImage/src/ScannerImage/ImageProcess.FiltersAndOrientation.cs) passes it, and the one
+ * ImageProcess.IP_MAT (ScannerImage/src/ImageProcess.FiltersAndOrientation.cs) passes it, and the one
  * answer every stand-in filter gives.
  */
 #ifndef IPMAT_H

@@ -35,7 +35,7 @@ namespace ScannerSuite.Tests
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "ScannerSuite.sln")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            string[] keys = Directory.GetFiles(Path.Combine(dir, "005_WpfPanel3", "src", "WpfPanel3"), "*.cs")
+            string[] keys = Directory.GetFiles(Path.Combine(dir, "WpfPanel3", "src", "WpfPanel3"), "*.cs")
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "GetString\\(\"(\\w+)\"\\)").Cast<Match>())
                 .Select(m => m.Groups[1].Value).Distinct().ToArray();
             ResourceManager rm = new ResourceManager("NewScanUI.Properties.Resources", typeof(CSpiScan).Assembly);
