@@ -125,7 +125,7 @@ namespace ADF2Setting
         {
             try
             {
-                object v = (object)Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Clients\Mail", "", "none");
+                object v = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Clients\Mail", "", "none");
                 return v.ToString();
             }
             catch(Exception ec)

@@ -1315,7 +1315,7 @@ namespace ADF2Setting
                     cboOriginalType.SelectedIndex = 0;
             }
 
-            Console.WriteLine("change Scan Source {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Scan Source {0:G}", iCurIndex);
 
             // vSetMergeImages runs first because the blank-page, stop-scanning and orientation
             // checks below read MergeImages, which it clears for non-duplex sources.
@@ -1340,7 +1340,7 @@ namespace ADF2Setting
             int iCurIndex = cboScanMode.SelectedIndex;
             MainWindow.mySelf.m_intScanSettings_ScanMode = iCurIndex;
 
-            Console.WriteLine("change Scan Mode {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Scan Mode {0:G}", iCurIndex);
 
             // The side checkboxes must be updated before the dropout, descreen and contrast rules
             // read them. Leaving multi-color output (index 3) clears all six side flags.
@@ -1379,7 +1379,7 @@ namespace ADF2Setting
 
             MainWindow.mySelf.m_intScanSettings_ScanSize = iCurIndex;
 
-            Console.WriteLine("change Scan Size {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Scan Size {0:G}", iCurIndex);
             vSetScanSizeLength();
             vSetStopScanAfterMultiFeed();
         }
@@ -1388,7 +1388,7 @@ namespace ADF2Setting
         {
             int iCurIndex = cboScanResolution.SelectedIndex;
             MainWindow.mySelf.m_intScanSettings_ScanResolution = iCurIndex;
-            Console.WriteLine("change resolution {0:G}", (object)iCurIndex);
+            Console.WriteLine("change resolution {0:G}", iCurIndex);
 
             vSetScanSizeLongSheet();
             vSetScanSizeA5B5();
@@ -1404,7 +1404,7 @@ namespace ADF2Setting
             int iCurIndex = cboDocumentOrientation.SelectedIndex;
             MainWindow.mySelf.m_intScanSettings_DocumentOrientation = iCurIndex;
 
-            Console.WriteLine("change Document Orientation {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Document Orientation {0:G}", iCurIndex);
         }
 
         private void cboOriginalType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1412,7 +1412,7 @@ namespace ADF2Setting
             int iCurIndex = cboOriginalType.SelectedIndex;
             MainWindow.mySelf.m_intScanSettings_OrigianlType = iCurIndex;
 
-            Console.WriteLine("change Original Type {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Original Type {0:G}", iCurIndex);
         }
 
         // Check Deskew changed.
@@ -1481,7 +1481,7 @@ namespace ADF2Setting
         {
             int iCurIndex = cboMergeImages.SelectedIndex;
             MainWindow.mySelf.m_intScanSettings_MergeImagesIdx = iCurIndex;
-            Console.WriteLine("change MergeImages Idx {0:G}", (object)iCurIndex);
+            Console.WriteLine("change MergeImages Idx {0:G}", iCurIndex);
 
             vSetStopScanAfterMultiFeed();
         }
@@ -1648,7 +1648,7 @@ namespace ADF2Setting
             int iCurIndex = cboColorDropout.SelectedIndex;
 
             MainWindow.mySelf.m_intImageAdjustment_ColorDropOutIdx = iCurIndex;
-            Console.WriteLine("change Color Dropout {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Color Dropout {0:G}", iCurIndex);
 
             vSetDropoutAdvanced(true);
             vSetFilterThreshold(chkDropoutAdvanced.IsChecked == true);
@@ -1660,7 +1660,7 @@ namespace ADF2Setting
             int iCurIndex = cboRotation.SelectedIndex;
             MainWindow.mySelf.m_intImageAdjustment_RotationIdx = iCurIndex;
 
-            Console.WriteLine("change Rotation {0:G}", (object)iCurIndex);
+            Console.WriteLine("change Rotation {0:G}", iCurIndex);
         }
 
         private void chkSearchablePDF_Click(object sender, RoutedEventArgs e)
@@ -1713,7 +1713,7 @@ namespace ADF2Setting
             MainWindow.mySelf.m_strScanTo_ApplicationPath = GetApplicationPath(iCurIndex);
             MainWindow.mySelf.txtButtonCustomName.Text = GetAppDisplayName(System.IO.Path.GetFileNameWithoutExtension(MainWindow.mySelf.m_strScanTo_ApplicationPath));
 
-            Console.WriteLine("change Application {0:G}, {1:G}", (object)iCurIndex, (object)MainWindow.mySelf.m_strScanTo_ApplicationPath);
+            Console.WriteLine("change Application {0:G}, {1:G}", iCurIndex, MainWindow.mySelf.m_strScanTo_ApplicationPath);
         }
 
         private void cboFileType_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -1741,7 +1741,7 @@ namespace ADF2Setting
             int iCurIndex = cboOCRLanguage.SelectedIndex;
             // Stores the list entry, which is also the text shown in the combo.
             MainWindow.mySelf.m_strScanTo_OCRLanguage = strOcrLanguageList[iCurIndex]; // Save with  English Name.
-            Console.WriteLine("change OCR Language {0:G}", (object)strOcrLanguageList[iCurIndex]);
+            Console.WriteLine("change OCR Language {0:G}", strOcrLanguageList[iCurIndex]);
         }
 
         // set Descreen Enabled or Disabled
@@ -2150,7 +2150,6 @@ namespace ADF2Setting
                 txtLongSheetLength.IsEnabled = false;
             }
 
-            //case #139759 and #147284
             lblLength.Visibility = Visibility.Hidden;
             lblUnitMM.Visibility = Visibility.Hidden;
             txtLongSheetLength.Visibility = Visibility.Hidden;
