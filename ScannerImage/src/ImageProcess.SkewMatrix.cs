@@ -418,7 +418,7 @@ namespace ScannerImage
             byte* pdata = (byte*)pixelData;
             int inputStride = inputData.Stride;
 
-            Func<int, int, bool> isBlackEx = (xInput, yInput) =>
+            Func<int, int, bool> isDark = (xInput, yInput) =>
                 {
                     // As in the skew method, the channels read are those of the pixel one column
                     // to the left of xInput.
@@ -436,7 +436,7 @@ namespace ScannerImage
 
 
 
-            Func<int, int, bool> isBlackEx2 = (xInput, yInput) =>
+            Func<int, int, bool> isLight = (xInput, yInput) =>
                 {
                     byte* pPixel = pdata + yInput * inputStride + xInput * 3;
 
@@ -461,7 +461,7 @@ namespace ScannerImage
                 for (int x = 2; x < width / 2; x++)
                 {
 
-                    if (isBlackEx(x,y))
+                    if (isDark(x,y))
                     {
                         nLeftMatrix[y] = x;
                         break;
@@ -479,7 +479,7 @@ namespace ScannerImage
                 for (int x = width - 3; x > width / 2; x--)
                 {
 
-                    if (isBlackEx(x,y))
+                    if (isDark(x,y))
                     {
                         nRightMatrix[y] = x;
                         break;
@@ -497,7 +497,7 @@ namespace ScannerImage
                 // right scans, so these profiles find the first light pixel from each edge.
                 for (int y = 2; y < height / 2; y++)
                 {
-                    if (isBlackEx2(x, y))
+                    if (isLight(x, y))
                     {
                         nTopMatrix[x] = y;
                         break;
@@ -515,7 +515,7 @@ namespace ScannerImage
                 // 2.
                 for (int y = height - 3; y > height / 2; y--)
                 {
-                    if (isBlackEx2(x, y))
+                    if (isLight(x, y))
                     {
                         nBottomMatrix[x] = y;
                         break;
@@ -572,7 +572,7 @@ namespace ScannerImage
             byte* pdata = (byte*)pixelData;
             int inputStride = inputData.Stride;
 
-            Func<int, int, bool> isWhiteEx = (xInput, yInput) =>
+            Func<int, int, bool> isDark = (xInput, yInput) =>
                 {
                     byte* pPixel = pdata + yInput * inputStride + xInput * 3;
 
@@ -588,7 +588,7 @@ namespace ScannerImage
 
 
 
-            Func<int, int, bool> isWhiteEx2 = (xInput, yInput) =>
+            Func<int, int, bool> isLight = (xInput, yInput) =>
                 {
                     byte* pPixel = pdata + yInput * inputStride + xInput * 3;
 
@@ -616,7 +616,7 @@ namespace ScannerImage
                     // than the threshold.
                     if (x < 2)
                     {
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {
                             nLeftMatrix[y] = x;
                             break;
@@ -626,7 +626,7 @@ namespace ScannerImage
                     {
                         // An interior hit needs a dark pixel with a light pixel at it or just
                         // beyond.
-                        if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x + 1, y)))
+                        if (isDark(x, y) && (isLight(x, y) || isLight(x + 1, y)))
                         {
                                 nLeftMatrix[y] = x;
                                 break;
@@ -649,7 +649,7 @@ namespace ScannerImage
                 {
                     if (x > width -3  )
                     {
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {                           
                             nRightMatrix[y] = x;
                             break;
@@ -657,7 +657,7 @@ namespace ScannerImage
                     }
                     else
                     {
-                        if (isWhiteEx(x, y) && (isWhiteEx2(x, y) || isWhiteEx2(x - 1, y)))
+                        if (isDark(x, y) && (isLight(x, y) || isLight(x - 1, y)))
                         {
                             nRightMatrix[y] = x;
                             break;
@@ -678,7 +678,7 @@ namespace ScannerImage
                     // In the two outermost rows a bright pixel marks the border immediately.
                     if (y < 2)
                     {
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {
                             nTopMatrix[x] = y;
                             break;
@@ -687,7 +687,7 @@ namespace ScannerImage
                     else
                     {
                         // Interior rows mark the first pixel brighter than the threshold.
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {
                             nTopMatrix[x] = y;
                             break;
@@ -707,7 +707,7 @@ namespace ScannerImage
                 {
                     if (y > height - 3 )
                     {
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {
                             nBottomMatrix[x] = y;
                             break;
@@ -715,7 +715,7 @@ namespace ScannerImage
                     }
                     else
                     {
-                        if (isWhiteEx2(x, y))
+                        if (isLight(x, y))
                         {                          
                                                         nBottomMatrix[x] = y;
                             break;
