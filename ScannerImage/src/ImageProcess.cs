@@ -224,11 +224,11 @@ namespace ScannerImage
             g_cRight_0 = new CoordinateXY();
             g_dbScaleRatio = 1.0F;
             m_dbDeskewAngle = 0;
-            if (scanColorMode == 0)   // Black and White
+            if (scanColorMode == (int)DeviceConfigInformation.ScanColorMode.BnW)   // Black and White
             {
                 imgFormat = PixelFormat.Format1bppIndexed;
             }
-            else if (scanColorMode == 1)  // Grayscale
+            else if (scanColorMode == (int)DeviceConfigInformation.ScanColorMode.CGrey)  // Grayscale
                 imgFormat = PixelFormat.Format8bppIndexed;
 
             m_nGapOfTopMost = (int)((float)iResolution * 0.15F / g_dbScaleRatio);
@@ -851,9 +851,7 @@ namespace ScannerImage
                 else
                     bIsWhiteBackground = false;
 
-                // This local variable hides the field of the same name. Only the local is used in
-                // this method.
-                System.Drawing.Bitmap m_tiff = null;
+                System.Drawing.Bitmap bmpFiltered = null;
                 System.Drawing.Bitmap m_bmpResize6 = CreateSmallImageForDeskew6(srcBmp);
                 // Increase contrast to get better Crop position
                 if (m_nDocumentType == TEXT_TYPE)
@@ -877,16 +875,16 @@ namespace ScannerImage
                 m_bmpResize6 = ConvolutionFilter(m_bmpResize6, true);
                 // The filtered image is kept so that it can be cropped and used to measure skew,
                 // separately from the copy used to find the edges.
-                m_tiff = m_bmpResize6;
+                bmpFiltered = m_bmpResize6;
 
                 int nTop = 0, nBottom = 0, nLeft = 0, nRight = 0;
                 m_bmpResize6 = CaculateCropPosColorWithFilter7(m_bmpResize6, threshold, ref nTop, ref nBottom, ref nLeft, ref nRight);
                 
-                m_tiff = CropWhiteSpaceDirectory(m_tiff, nTop, nBottom, nLeft, nRight);
+                bmpFiltered = CropWhiteSpaceDirectory(bmpFiltered, nTop, nBottom, nLeft, nRight);
                 
                 if (m_bIsAutoDeskew)
                 {
-                    GetSkewAngle6(m_tiff);
+                    GetSkewAngle6(bmpFiltered);
                     // The crop edges are scaled back to full size only when deskewing. Without
                     // deskew they go to CropWhiteSpaceWithRatio unchanged.
                     TransformCropPosition(m_bmpResize6, ref nTop, ref nBottom, ref nLeft, ref nRight);
