@@ -381,12 +381,12 @@ namespace ScannerImage
                 int inputStride = pImageData.Stride;
                 int r, g, b;
                 int index = 0;
-                int[] RedDistribution = new int[NS_LANGUAGE_LATIN];
-                int[] GreenDistribution = new int[NS_LANGUAGE_LATIN];
-                int[] BlueDistribution = new int[NS_LANGUAGE_LATIN];
-                Array.Clear(RedDistribution, 0, NS_LANGUAGE_LATIN);
-                Array.Clear(GreenDistribution, 0, NS_LANGUAGE_LATIN);
-                Array.Clear(BlueDistribution, 0, NS_LANGUAGE_LATIN);
+                int[] RedDistribution = new int[256];
+                int[] GreenDistribution = new int[256];
+                int[] BlueDistribution = new int[256];
+                Array.Clear(RedDistribution, 0, 256);
+                Array.Clear(GreenDistribution, 0, 256);
+                Array.Clear(BlueDistribution, 0, 256);
 
                 for (int y = 0; y < height; ++y)
                 {
@@ -430,7 +430,7 @@ namespace ScannerImage
                         break;
                     }
                 }
-                for (tmp = 0; tmp < NS_LANGUAGE_LATIN; tmp++)
+                for (tmp = 0; tmp < 256; tmp++)
                 {
                     if (nTemp < nCount)
                         nTemp = nTemp + RedDistribution[tmp];
@@ -455,7 +455,7 @@ namespace ScannerImage
                         break;
                     }
                 }
-                for (tmp = 0; tmp < NS_LANGUAGE_LATIN; tmp++)
+                for (tmp = 0; tmp < 256; tmp++)
                 {
                     if (nTemp < nCount)
                         nTemp = nTemp + GreenDistribution[tmp];
@@ -478,7 +478,7 @@ namespace ScannerImage
                         break;
                     }
                 }
-                for (tmp = 0; tmp < NS_LANGUAGE_LATIN; tmp++)
+                for (tmp = 0; tmp < 256; tmp++)
                 {
                     if (nTemp < nCount)
                         nTemp = nTemp + BlueDistribution[tmp];

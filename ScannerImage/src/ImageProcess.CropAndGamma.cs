@@ -887,16 +887,16 @@ namespace ScannerImage
 
         /// <summary>
         /// Fills tarGamma with brightness added first and contrast applied around mid-grey.
-        /// tarGamma must hold at least NS_LANGUAGE_LATIN entries.
+        /// tarGamma must hold at least 256 entries.
         /// </summary>
         private void GenerateGammaCode(ref byte[] tarGamma, int nContrast, int nBrightness)
         {
             // Contrast factor ((127+c)/127)^2: c=0 gives 1, c=127 gives 4, and c=-127 gives 0,
             // which flattens every entry to 127.
             double cScale = Math.Pow((127.0 + nContrast) / 127.0, 2);
-            double[] i = new double[NS_LANGUAGE_LATIN];//creat an empty array of 256
+            double[] i = new double[256];//creat an empty array of 256
 
-            for (int i2 = 0; i2 < NS_LANGUAGE_LATIN; ++i2)
+            for (int i2 = 0; i2 < 256; ++i2)
             {
                 // For example, contrast 127, brightness 0 and i2=128 give
                 // ((0.50196-0.5)*4+0.5)*255 = 129.5, stored as 129.
@@ -1202,17 +1202,17 @@ namespace ScannerImage
         /// </summary>
         private byte[] CreateGammaArray(double color)
         {
-            byte[] tempGammaArray = new byte[NS_LANGUAGE_LATIN];
+            byte[] tempGammaArray = new byte[256];
 
-            for (int i = 0; i < NS_LANGUAGE_LATIN; i++)
+            for (int i = 0; i < 256; i++)
             {
                 tempGammaArray[i] = (byte)i;
             }
 
             if (color != 1.0f)
             {
-                byte[] gammaArray = new byte[NS_LANGUAGE_LATIN];
-                for (int i = 0; i < NS_LANGUAGE_LATIN; ++i)
+                byte[] gammaArray = new byte[256];
+                for (int i = 0; i < 256; ++i)
                 {
                     gammaArray[i] = (byte)Math.Min(255, (int)((255.0 * Math.Pow(tempGammaArray[i] / 255.0, 1.0 / color)) + 0.5));
                 }
@@ -1232,8 +1232,8 @@ namespace ScannerImage
             byte low = 0;
             byte high = 235;
 
-            byte[] gamma = new byte[NS_LANGUAGE_LATIN];
-            for (int i = 0; i < NS_LANGUAGE_LATIN; ++i)
+            byte[] gamma = new byte[256];
+            for (int i = 0; i < 256; ++i)
             {
                 if (i < low)
                     gamma[i] = 0;
@@ -1246,8 +1246,8 @@ namespace ScannerImage
                     }
             }
 
-            byte[] gammaArray = new byte[NS_LANGUAGE_LATIN];
-            for (int i = 0; i < NS_LANGUAGE_LATIN; ++i)
+            byte[] gammaArray = new byte[256];
+            for (int i = 0; i < 256; ++i)
             {
                 gammaArray[i] = (byte)Math.Min(255, (int)((255.0 * Math.Pow(gamma[i] / 255.0, 1.0 / color)) + 0.5));
             }
@@ -1256,8 +1256,8 @@ namespace ScannerImage
         }
 
         /// <summary>
-        /// nGammaTable must hold three blocks of NS_LANGUAGE_LATIN entries: red first, green at
-        /// offset NS_LANGUAGE_LATIN, and blue at NS_LANGUAGE_GREEK. Values are scaled to the 16-bit
+        /// nGammaTable must hold three blocks of 256 entries: red first, green at
+        /// offset 256, and blue at 512. Values are scaled to the 16-bit
         /// range 0..65535.
         /// </summary>
         public void GetGammaTable(ref UInt32[] nGammaTable,
@@ -1296,7 +1296,7 @@ namespace ScannerImage
             double cScale = Math.Pow((127.0 + contrast) / 127.0, 2);
             double[] newVal = new double[3];
 
-            for (int i = 0; i < NS_LANGUAGE_LATIN; i++)
+            for (int i = 0; i < 256; i++)
             {
                 // Uses the same formula as the 8-bit tables, but multiplied by 65535 instead of
                 // 255, and clamped before the UInt16 cast.
@@ -1320,7 +1320,7 @@ namespace ScannerImage
                 {
                     newVal[1] = 0.0;
                 }
-                gmArrayDrv[i + NS_LANGUAGE_LATIN] = (UInt16)newVal[1];
+                gmArrayDrv[i + 256] = (UInt16)newVal[1];
 
                 newVal[2] = (((gammaArrayB[i] + brightness) / 255.0 - 0.5) * cScale + 0.5) * 65535.0;
 
@@ -1332,33 +1332,33 @@ namespace ScannerImage
                 {
                     newVal[2] = 0.0;
                 }
-                // gmArrayDrv holds 768 slots, so the blue block must start at NS_LANGUAGE_GREEK
+                // gmArrayDrv holds 768 slots, so the blue block must start at 512
                 // and still fit inside it.
-                gmArrayDrv[i + NS_LANGUAGE_GREEK] = (UInt16)newVal[2];
+                gmArrayDrv[i + 512] = (UInt16)newVal[2];
             }
 
             // Each 32-bit entry packs a value in the low 16 bits with the next value of the same
             // channel in the high 16 bits.
-            for (int i = 0; i < NS_LANGUAGE_LATIN; i++)
+            for (int i = 0; i < 256; i++)
             {
                 if (i != 255)
                 {
 
                     nGammaTable[i] = (UInt32)(gmArrayDrv[i] + (gmArrayDrv[i + 1] << 16));
-                    nGammaTable[i + NS_LANGUAGE_LATIN] = (UInt32)(gmArrayDrv[i + NS_LANGUAGE_LATIN] +
-                        (gmArrayDrv[(i + NS_LANGUAGE_LATIN) + 1] << 16));
-                    nGammaTable[i + NS_LANGUAGE_GREEK] = (UInt32)(gmArrayDrv[i + NS_LANGUAGE_GREEK] +
-                        (gmArrayDrv[(i + NS_LANGUAGE_GREEK) + 1] << 16));
+                    nGammaTable[i + 256] = (UInt32)(gmArrayDrv[i + 256] +
+                        (gmArrayDrv[(i + 256) + 1] << 16));
+                    nGammaTable[i + 512] = (UInt32)(gmArrayDrv[i + 512] +
+                        (gmArrayDrv[(i + 512) + 1] << 16));
                 }
                 else
                 {
                     // The last entry of each channel pairs the value with itself, so the packing
                     // never reads the first entry of the next channel.
                     nGammaTable[i] = (UInt32)(gmArrayDrv[i] + (gmArrayDrv[i] << 16));
-                    nGammaTable[i + NS_LANGUAGE_LATIN] = (UInt32)(gmArrayDrv[i + NS_LANGUAGE_LATIN] +
-                        (gmArrayDrv[(i + NS_LANGUAGE_LATIN)] << 16));
-                    nGammaTable[i + NS_LANGUAGE_GREEK] = (UInt32)(gmArrayDrv[i + NS_LANGUAGE_GREEK] +
-                        (gmArrayDrv[(i + NS_LANGUAGE_GREEK)] << 16));
+                    nGammaTable[i + 256] = (UInt32)(gmArrayDrv[i + 256] +
+                        (gmArrayDrv[(i + 256)] << 16));
+                    nGammaTable[i + 512] = (UInt32)(gmArrayDrv[i + 512] +
+                        (gmArrayDrv[(i + 512)] << 16));
 
                 }
             }

@@ -1115,7 +1115,7 @@ namespace ScannerImage
 			gammaArray = CreateFullRangeGammaArray(gamma);
 
 			//  Generate lookup table
-			ushort[] lut = new ushort[NS_LANGUAGE_LATIN];  // lookup table for UInt16 color value
+			ushort[] lut = new ushort[256];  // lookup table for UInt16 color value
 
 			brightness -= 10;
 			contrast += 5;
@@ -1141,21 +1141,21 @@ namespace ScannerImage
 				lut[i] = (ushort)value;
 			}
 
-			for (int j = 0; j < NS_LANGUAGE_LATIN; j++)
+			for (int j = 0; j < 256; j++)
 			{
 				if (j != 255)
 				{
 					// Each entry packs the 16-bit value for j in the low half and j+1 in the high
 					// half. The last entry repeats its own value, because there is no j+1.
 					nGammaTable[j] = (uint)(lut[j] + (lut[j + 1] << 16));
-					nGammaTable[j + NS_LANGUAGE_LATIN] = (uint)(lut[j] + (lut[j + 1] << 16));
-					nGammaTable[j + NS_LANGUAGE_GREEK] = (uint)(lut[j] + (lut[j + 1] << 16));
+					nGammaTable[j + 256] = (uint)(lut[j] + (lut[j + 1] << 16));
+					nGammaTable[j + 512] = (uint)(lut[j] + (lut[j + 1] << 16));
 				}
 				else
 				{ // 마지막값은 ...다음값이 없으니까...쩝..
 					nGammaTable[j] = (uint)(lut[j] + (lut[j] << 16));
-					nGammaTable[j + NS_LANGUAGE_LATIN] = (uint)(lut[j] + (lut[j] << 16));
-					nGammaTable[j + NS_LANGUAGE_GREEK] = (uint)(lut[j] + (lut[j] << 16));
+					nGammaTable[j + 256] = (uint)(lut[j] + (lut[j] << 16));
+					nGammaTable[j + 512] = (uint)(lut[j] + (lut[j] << 16));
 				}
 			}
 		}
@@ -1167,9 +1167,9 @@ namespace ScannerImage
 			byte highlightValue = 255;
 
 			//Initialize gamma array
-			byte[] pixels = new byte[NS_LANGUAGE_LATIN];
+			byte[] pixels = new byte[256];
 			int i;
-			for (i = 0; i < NS_LANGUAGE_LATIN; i++)
+			for (i = 0; i < 256; i++)
 			{
 				// With shadowValue 0 and highlightValue 255, this stretch is the identity. It only
 				// matters if those bounds change.
@@ -1178,7 +1178,7 @@ namespace ScannerImage
 				else pixels[i] = (byte)(((i - shadowValue) / (double)(highlightValue - shadowValue)) * 255);
 			}
 
-			gammaArray = new byte[NS_LANGUAGE_LATIN];
+			gammaArray = new byte[256];
 			for (i = 0; i < pixels.Length; i++)
 			{
 				gammaArray[i] = (byte)(Math.Min(255, (int)((255.0 * Math.Pow(pixels[i] / 255.0, 1.0 / color)) + 0.5)));
