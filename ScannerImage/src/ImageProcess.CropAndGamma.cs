@@ -937,12 +937,7 @@ namespace ScannerImage
 
                 sourceBitmap.UnlockBits(sourceData);
 
-                double contrastLevel = 1.8;
-
-                // dGamma replaces the 1.8 above, so only dGamma takes effect.
-                contrastLevel = dGamma;
-
-                byte[] gmArr = CreateGammaArray(contrastLevel);
+                byte[] gmArr = CreateGammaArray(dGamma);
 
                 // Same contrast factor as GenerateGammaCode, with threshold used as the contrast
                 // amount.
@@ -1018,11 +1013,7 @@ namespace ScannerImage
                     sourceBitmap.Width, sourceBitmap.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
 
-                double contrastLevel = 1.8;
-
-                contrastLevel = dGamma;
-
-                byte[] gmArr = CreateGammaArray(contrastLevel);
+                byte[] gmArr = CreateGammaArray(dGamma);
 
                 double contrast = Math.Pow((127 + threshold) / 127.0, 2);
                 double newValR = 0;

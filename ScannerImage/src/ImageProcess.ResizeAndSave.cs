@@ -370,12 +370,12 @@ namespace ScannerImage
 
         public void TransformCropPositionNew(Bitmap bmp, int nOrgWidth, int nOrgHeight, ref int topmost, ref int bottommost, ref int leftmost, ref int rightmost)
         {
-            double degreesRed;
-            if (m_dbDeskewAngle > 0) degreesRed = m_dbDeskewAngle * Math.PI / 180.0;
-            else degreesRed = -m_dbDeskewAngle * Math.PI / 180.0;
+            double dbAngleRad;
+            if (m_dbDeskewAngle > 0) dbAngleRad = m_dbDeskewAngle * Math.PI / 180.0;
+            else dbAngleRad = -m_dbDeskewAngle * Math.PI / 180.0;
 
-            double deltaY = Math.Sin(degreesRed);
-            double deltaX = Math.Cos(degreesRed);
+            double deltaY = Math.Sin(dbAngleRad);
+            double deltaX = Math.Cos(dbAngleRad);
             // Edges from the small image are scaled back to the page by g_dbScaleRatio and moved
             // inward, 4 small pixels on the left and top and 2 on the right and bottom, with
             // rounding away from the edge.
@@ -400,13 +400,13 @@ namespace ScannerImage
 
             if (m_dbDeskewAngle > 0)
             {
-                n_CenterX = (int)(dblCenterX * Math.Cos(degreesRed) - dblCenterY * Math.Sin(degreesRed) + nOrgHeight * (Math.Sin(degreesRed)));
-                n_CenterY = (int)(dblCenterX * Math.Sin(degreesRed) + dblCenterY * Math.Cos(degreesRed));
+                n_CenterX = (int)(dblCenterX * Math.Cos(dbAngleRad) - dblCenterY * Math.Sin(dbAngleRad) + nOrgHeight * (Math.Sin(dbAngleRad)));
+                n_CenterY = (int)(dblCenterX * Math.Sin(dbAngleRad) + dblCenterY * Math.Cos(dbAngleRad));
             }
             else
             {
-                n_CenterX = (int)(dblCenterX * Math.Cos(degreesRed) + dblCenterY * Math.Sin(degreesRed));
-                n_CenterY = (int)(-dblCenterX * Math.Sin(degreesRed) + dblCenterY * Math.Cos(degreesRed) + nOrgWidth * (Math.Sin(degreesRed)));
+                n_CenterX = (int)(dblCenterX * Math.Cos(dbAngleRad) + dblCenterY * Math.Sin(dbAngleRad));
+                n_CenterY = (int)(-dblCenterX * Math.Sin(dbAngleRad) + dblCenterY * Math.Cos(dbAngleRad) + nOrgWidth * (Math.Sin(dbAngleRad)));
             }
 
             // The new edges are set out from the rotated centre by half the solved size, so an odd
