@@ -1754,11 +1754,11 @@ namespace ADF2Setting
             // Descreen applies when some output is color or gray. Color and gray modes always
             // qualify, lineart never does, and multi-color qualifies only when some side has color
             // or gray on.
-            if ((iScanMode == 0 ) || (iScanMode == 1)) // Color or Gray 
+            if ((iScanMode == MainWindow.SM_COLOR ) || (iScanMode == MainWindow.SM_GRAY)) // Color or Gray 
             {
                 bEnable = true;
             }
-            else if (iScanMode == 3) // Multi-Color Output mode.
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT) // Multi-Color Output mode.
             {
                 // Check Front side have color or gray 
                 if (chkFrontSideColor.IsChecked == true)
@@ -1915,7 +1915,7 @@ namespace ADF2Setting
 
             // Uses the combo index rather than m_intScanSettings_ScanMode, so compression stays
             // disabled at load until cboScanMode has a selection.
-            if( cboScanMode.SelectedIndex == 0 || cboScanMode.SelectedIndex == 1 )
+            if( cboScanMode.SelectedIndex == MainWindow.SM_COLOR || cboScanMode.SelectedIndex == MainWindow.SM_GRAY )
             {
                 // "JPEG(*.jpg)" matches through its "(*.jpg)" part, not through "JPEG". "pdf"
                 // matches both PDF and PDF/A.
@@ -1953,11 +1953,11 @@ namespace ADF2Setting
 
             // Dropout needs a gray or lineart output. Color mode alone, or multi-color with only
             // color sides, disables it.
-            if(( cboScanMode.SelectedIndex == 1 ) || ( cboScanMode.SelectedIndex == 2 ))
+            if(( cboScanMode.SelectedIndex == MainWindow.SM_GRAY ) || ( cboScanMode.SelectedIndex == MainWindow.SM_LINEART ))
             {
                 bEnable = true;
             }
-            if(cboScanMode.SelectedIndex == 3)
+            if(cboScanMode.SelectedIndex == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if( chkFrontSideGray.IsChecked == true ) bEnable = true;
                 if( chkFrontSideBW.IsChecked == true )   bEnable = true;
@@ -2064,7 +2064,7 @@ namespace ADF2Setting
         {
             // MultiPageOutput follows mode 3. Entering it turns every output on (rear only for
             // duplex), and leaving it clears all six.
-            if( MainWindow.mySelf.m_intScanSettings_ScanMode == 3 )
+            if( MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT )
             {
                 MainWindow.mySelf.m_intScanSettings_MultiPageOutput = 1;
                 gridMultiPageOutput.IsEnabled = true;
@@ -2164,7 +2164,7 @@ namespace ADF2Setting
 
             // At 100 dpi the A5, A6, B5 and B6 sizes are hidden. A selected one falls back to
             // Auto, which fires cboScanSize_SelectionChanged.
-            if (iCurChoiceResolution == 100)
+            if (iCurChoiceResolution == MainWindow.SR_100)
             {
                 
                 for (i = 0; i < cboScanSize.Items.Count; i++)
@@ -2382,11 +2382,11 @@ namespace ADF2Setting
             bool bEnable = false;
 
             // Same rule as descreen: contrast needs a color or gray output.
-            if ((iScanMode == 0) || (iScanMode == 1)) // Color or Gray 
+            if ((iScanMode == MainWindow.SM_COLOR) || (iScanMode == MainWindow.SM_GRAY)) // Color or Gray 
             {
                 bEnable = true;
             }
-            else if (iScanMode == 3) // Multi-Color Output mode.
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT) // Multi-Color Output mode.
             {
                 // Check Front side have color or gray 
                 if (chkFrontSideColor.IsChecked == true)
@@ -2500,7 +2500,7 @@ namespace ADF2Setting
             // && binds tighter than ||. The option is locked off for a flatbed above 600 dpi, or
             // for 100 dpi on any source. Example: flatbed at 1200 gives true, feeder at 300 gives
             // false. When bEnable is true the option is disabled.
-            if (strScanSource.ToLower().Contains("flatbed") && iResolution > 600 || iResolution == 100)
+            if (strScanSource.ToLower().Contains("flatbed") && iResolution > 600 || iResolution == MainWindow.SR_100)
                 bEnable = true;
 
 
@@ -2523,7 +2523,7 @@ namespace ADF2Setting
 
             // Text-orientation detection is unavailable at 100 dpi. A selected detection entry
             // falls back to none.
-            if (iResolution == 100)
+            if (iResolution == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {

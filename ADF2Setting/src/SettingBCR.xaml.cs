@@ -1151,11 +1151,11 @@ namespace ADF2Setting
 
             // Descreen is allowed in color or gray mode, or in mode 3 when any side outputs color
             // or gray. Lineart alone disables and unchecks it.
-            if (iScanMode == 0 || iScanMode == 1)
+            if (iScanMode == MainWindow.SM_COLOR || iScanMode == MainWindow.SM_GRAY)
             {
                 bEnable = true;
             }
-            else if (iScanMode == 3)
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideColor.IsChecked ?? false)
                     bEnable = true;
@@ -1282,7 +1282,7 @@ namespace ADF2Setting
             // Compression is offered only in color or gray mode, for a type containing "jpg" or
             // "pdf", with searchable PDF off. Before cboScanMode is filled the index is -1, so it
             // stays disabled.
-            if (cboScanMode.SelectedIndex == 0 || cboScanMode.SelectedIndex == 1)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_COLOR || cboScanMode.SelectedIndex == MainWindow.SM_GRAY)
             {
                 if ((strFileType.ToLower().Contains("jpg")) || (strFileType.ToLower().Contains("pdf")))
                 {
@@ -1314,10 +1314,10 @@ namespace ADF2Setting
             bool bSetToColorDropoutDefault = false;
             // Dropout is offered for gray or lineart mode, or in mode 3 when any side outputs gray
             // or lineart. Color-only output disables it.
-            if (cboScanMode.SelectedIndex == 1 || cboScanMode.SelectedIndex == 2)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_GRAY || cboScanMode.SelectedIndex == MainWindow.SM_LINEART)
                 bSetToColorDropoutDefault = true;
 
-            if (cboScanMode.SelectedIndex == 3)//multiple
+            if (cboScanMode.SelectedIndex == MainWindow.SM_MULTICOLOROUTPUT)//multiple
             {
                 if (chkFrontSideGray.IsChecked ?? false)
                     bSetToColorDropoutDefault = true;
@@ -1415,7 +1415,7 @@ namespace ADF2Setting
         private void vSetMultiColorOutput()
         {
             // Scan mode 0:color 1:gray 2:lineart 3:multicolor output(combination mode)
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 // Mode 3 (multi-color output) turns every output on and enables the grid. Any
                 // other mode clears all six flags in the shared settings.
@@ -1511,7 +1511,7 @@ namespace ADF2Setting
 
             // At 100 dpi every "A5B5"-tagged size is hidden. A selection on one of them falls back
             // to index 0.
-            if (iResIndex == 100)
+            if (iResIndex == MainWindow.SR_100)
             {
                 for (i = 0; i < cboScanSize.Items.Count; i++)
                 {
@@ -1703,11 +1703,11 @@ namespace ADF2Setting
 
             // Same rule as descreen: contrast is available for color or gray output, and never for
             // lineart alone.
-            if(iScanMode == 0 || iScanMode == 1)
+            if(iScanMode == MainWindow.SM_COLOR || iScanMode == MainWindow.SM_GRAY)
             {
                 bEnable = true;
             }
-            else if(iScanMode == 3)
+            else if(iScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideColor.IsChecked ?? false)
                     bEnable = true;
@@ -1815,7 +1815,7 @@ namespace ADF2Setting
             // When true, punch-hole removal is forced off. && binds tighter than ||, so this reads
             // (flatbed and above 600 dpi) or exactly 100 dpi. For example, 1200 dpi on a sheet
             // feeder keeps the box enabled.
-            if (strScanSource.ToLower().Contains("flatbed") && iResIndex > 600 || iResIndex == 100)
+            if (strScanSource.ToLower().Contains("flatbed") && iResIndex > 600 || iResIndex == MainWindow.SR_100)
                 bEnablePunchHolesRemoval = true;
 
             // True here means forced off, so both the checkbox and the shared flag are cleared.
@@ -1837,7 +1837,7 @@ namespace ADF2Setting
 
             // At 100 dpi the text-orientation-detection entry is hidden. A selection on it falls
             // back to index 0.
-            if (iResIndex == 100)
+            if (iResIndex == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {

@@ -1634,12 +1634,12 @@ namespace ADF2Setting
             int intScanMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bEnableDescreen = false;
 
-            if (intScanMode == 0 || intScanMode == 1)
+            if (intScanMode == MainWindow.SM_COLOR || intScanMode == MainWindow.SM_GRAY)
             {
                 /* mode = Color, Gray */
                 bEnableDescreen = true;
             }
-            else if (intScanMode == 3)
+            else if (intScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 /* Multi Color output mode -> mode = Color + Gray + Lineart */
                 /* Check front side mode */
@@ -1807,7 +1807,7 @@ namespace ADF2Setting
             String strFileType = strFileTypeContent[cboFileType.SelectedIndex];
 
             /* Select the jpg format, enable the file compression */
-            if ((cboScanMode.SelectedIndex == 0 || cboScanMode.SelectedIndex == 1))
+            if ((cboScanMode.SelectedIndex == MainWindow.SM_COLOR || cboScanMode.SelectedIndex == MainWindow.SM_GRAY))
             {
                 if (strFileType.ToLower().Contains("jpg") || strFileType.ToLower().Contains("pdf"))
                 {
@@ -1844,13 +1844,13 @@ namespace ADF2Setting
             /*
              * check scan mode 
              */
-            if ((cboScanMode.SelectedIndex == 1 || cboScanMode.SelectedIndex == 2))
+            if ((cboScanMode.SelectedIndex == MainWindow.SM_GRAY || cboScanMode.SelectedIndex == MainWindow.SM_LINEART))
             {
                 bIsEnableColorDropout = true;
             }
 
             /* Mixed color output mode, should we enable it or not */
-            if (cboScanMode.SelectedIndex == 3)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 /* Black + White can enable the color dropout. */
                 if (chkFrontSideGray.IsChecked == true)
@@ -1972,7 +1972,7 @@ namespace ADF2Setting
             // Entering multi-colour mode checks all three outputs on each side, discarding earlier
             // choices; leaving it clears them all. The output helpers read the shared scan source
             // index, so it must already be stored.
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 MainWindow.mySelf.m_intScanSettings_MultiPageOutput = 1;
                 gridMultiPageOutput.IsEnabled = true;
@@ -2084,7 +2084,7 @@ namespace ADF2Setting
             // and disabled and a selected one moves to Auto; other resolutions show them again.
             intScanSize = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
 
-            if (intScanSize == 100)
+            if (intScanSize == MainWindow.SR_100)
             {
                 for (intCount = 0; intCount < cboScanSize.Items.Count; intCount++)
                 {
@@ -2309,12 +2309,12 @@ namespace ADF2Setting
             int intScanMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bEnableContrast = false;
 
-            if (intScanMode == 0 || intScanMode == 1)
+            if (intScanMode == MainWindow.SM_COLOR || intScanMode == MainWindow.SM_GRAY)
             {
                 /* mode = Color, Gray */
                 bEnableContrast = true;
             }
-            else if (intScanMode == 3)
+            else if (intScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 /* Multi Color output mode -> mode = Color + Gray + Lineart */
                 /* Check front side mode */
@@ -2435,7 +2435,7 @@ namespace ADF2Setting
             String strScanSource = MainWindow.mySelf.m_strScanSettings_ScanSource[MainWindow.mySelf.m_intScanSettings_ScanSource];
 
             /* Disable while Flatbed and high resolution, or 100 dpi */
-            if (strScanSource.ToLower().Contains("flatbed") && intResolution > 600 || intResolution == 100)
+            if (strScanSource.ToLower().Contains("flatbed") && intResolution > 600 || intResolution == MainWindow.SR_100)
                 bIsDisable = true;
            
             if (bIsDisable)
@@ -2459,7 +2459,7 @@ namespace ADF2Setting
             // built from it.
             int intCount = 0;
             int intResolution = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
-            if (intResolution == 100)
+            if (intResolution == MainWindow.SR_100)
             {
                 for (intCount = 0; intCount < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; intCount++)
                 {

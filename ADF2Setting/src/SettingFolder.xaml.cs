@@ -1157,11 +1157,11 @@ namespace ADF2Setting
             int iMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bHalfTone = false;
 
-            if (iMode == 0 || iMode == 1)
+            if (iMode == MainWindow.SM_COLOR || iMode == MainWindow.SM_GRAY)
             {
                 bHalfTone = true;
             }
-            else if (iMode == 3)
+            else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 bool? bChecked = chkFrontSideColor.IsChecked;
                 if ((bool)bChecked == true)
@@ -1303,7 +1303,7 @@ namespace ADF2Setting
             // Compression applies only to colour or gray scans saved as JPEG or PDF (PDF/A
             // included), and only while searchable PDF is off. A scan mode index of -1 during load
             // also leaves it disabled.
-            if (cboScanMode.SelectedIndex == 0 || cboScanMode.SelectedIndex == 1)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_COLOR || cboScanMode.SelectedIndex == MainWindow.SM_GRAY)
             {
                 if (strFileType.ToLower().Contains("jpg") ||
                     strFileType.ToLower().Contains("pdf"))
@@ -1336,10 +1336,10 @@ namespace ADF2Setting
 
             // Dropout applies to gray or lineart images. In mode 3 that means any gray or lineart
             // output on either side.
-            if (cboScanMode.SelectedIndex == 1 || cboScanMode.SelectedIndex == 2)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_GRAY || cboScanMode.SelectedIndex == MainWindow.SM_LINEART)
                 bEnable = true;
 
-            if (cboScanMode.SelectedIndex == 3)
+            if (cboScanMode.SelectedIndex == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideGray.IsChecked == true) bEnable = true;
                 if (chkFrontSideBW.IsChecked == true) bEnable = true;
@@ -1444,7 +1444,7 @@ namespace ADF2Setting
             // Mode 3 is the fourth scan mode entry, multi-color output. It turns on every output
             // for the front side, and for the rear side only when the source is duplex. Any other
             // mode clears all side outputs and disables the grid.
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 // Records that the multi-color output mode is active, alongside the per-side
                 // flags.
@@ -1540,7 +1540,7 @@ namespace ADF2Setting
 
             // At 100 dpi the four sizes tagged "A5B5" (items 2 to 5) are hidden. Every other
             // resolution shows them again.
-            if (iReso == 100)
+            if (iReso == MainWindow.SR_100)
             {
                 for (i = 0; i < cboScanSize.Items.Count; i++)
                 {
@@ -1728,11 +1728,11 @@ namespace ADF2Setting
             
             // Same rule as vSetDescreen: contrast applies only when some colour or gray image is
             // produced.
-            if(iMode == 0 || iMode == 1)    // Color or Grayscale
+            if(iMode == MainWindow.SM_COLOR || iMode == MainWindow.SM_GRAY)    // Color or Grayscale
             {
                 bEnable = true;
             }
-            else if(iMode == 3) // Mixed
+            else if(iMode == MainWindow.SM_MULTICOLOROUTPUT) // Mixed
             {
                 bool? bChecked = chkFrontSideColor.IsChecked;
                 if ((bool)bChecked == true)
@@ -1840,7 +1840,7 @@ namespace ADF2Setting
             
             // Punch-hole removal is locked at 100 dpi, and on flatbed above 600 dpi. For example,
             // flatbed at 1200 dpi or any source at 100 dpi clears it.
-            if ((strScanSource.ToLower().Contains("flatbed") && iReso > 600) || iReso == 100)
+            if ((strScanSource.ToLower().Contains("flatbed") && iReso > 600) || iReso == MainWindow.SR_100)
                 bDisable = true;
 
             if (bDisable)
@@ -1862,7 +1862,7 @@ namespace ADF2Setting
             // The text orientation detection entry is hidden at 100 dpi. If it was selected,
             // orientation falls back to the first entry. Combo items were built from the same
             // array, so the indices line up.
-            if (iReso == 100)
+            if (iReso == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {

@@ -1191,11 +1191,11 @@ namespace ADF2Setting
             // or gray output on either side. When unavailable, the box is also unchecked.
             int iMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bEnable = false;
-            if ((iMode == 0) || (iMode == 1))
+            if ((iMode == MainWindow.SM_COLOR) || (iMode == MainWindow.SM_GRAY))
             {
                 bEnable = true;
             }
-            else if (iMode == 3)
+            else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 bool b1 = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
                 bool b2 = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
@@ -1334,7 +1334,7 @@ namespace ADF2Setting
             // Compression is offered only for color or gray mode, JPEG or PDF types, and with
             // searchable PDF off. It reads the combo index, so before a scan mode is selected (-1)
             // it stays disabled.
-            if ((this.cboScanMode.SelectedIndex == 0) || (this.cboScanMode.SelectedIndex == 1))
+            if ((this.cboScanMode.SelectedIndex == MainWindow.SM_COLOR) || (this.cboScanMode.SelectedIndex == MainWindow.SM_GRAY))
             {
                 if (strType.ToLower().Contains("jpg") || strType.ToLower().Contains("pdf"))
                 {
@@ -1371,12 +1371,12 @@ namespace ADF2Setting
             // Dropout is offered when any output is gray or lineart. That is always so for gray
             // (1) and lineart (2) modes, never for color (0), and for multi output (3) it depends
             // on the side checkboxes.
-            if ((iScanMode == 1) || (iScanMode == 2))
+            if ((iScanMode == MainWindow.SM_GRAY) || (iScanMode == MainWindow.SM_LINEART))
             {
                 bFrontSideGray = true;
                 bRearSideGray = true;
             }
-            else if (iScanMode == 3)
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideGray.IsChecked.GetValueOrDefault(false))
                     bFrontSideGray = true;
@@ -1481,7 +1481,7 @@ namespace ADF2Setting
         {
             // Multi output turns on all three outputs on each side. Other modes clear them and
             // disable the whole group.
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 MainWindow.mySelf.m_intScanSettings_MultiPageOutput = 1;
                 this.gridMultiPageOutput.IsEnabled = true;
@@ -1576,7 +1576,7 @@ namespace ADF2Setting
             int iResolution = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[this.cboScanResolution.SelectedIndex]);
             // At 100 dpi the A5, A6, B5 and B6 sizes are hidden. A selected one falls back to Auto
             // (index 0), which raises cboScanSize_SelectionChanged.
-            if (iResolution == 100)
+            if (iResolution == MainWindow.SR_100)
             {
                 for (i = 0; i < this.cboScanSize.Items.Count; i++)
                 {
@@ -1764,11 +1764,11 @@ namespace ADF2Setting
         {
             int iMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bEnable = false;
-            if ((iMode == 0) || (iMode == 1))
+            if ((iMode == MainWindow.SM_COLOR) || (iMode == MainWindow.SM_GRAY))
             {
                 bEnable = true;
             }
-            else if (iMode == 3)
+            else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 bool b1 = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
                 bool b2 = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
@@ -1870,7 +1870,7 @@ namespace ADF2Setting
             // above 600 dpi.
             if ((strScanSource.ToLower().Contains("flatbed")) && (iResolution > 600))
                 bEnable = true;
-            if (iResolution == 100)
+            if (iResolution == MainWindow.SR_100)
                 bEnable = true;
 
             if (bEnable)
@@ -1891,7 +1891,7 @@ namespace ADF2Setting
             int iResolution = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[this.cboScanResolution.SelectedIndex]);
             // At 100 dpi the text-orientation-detection entry is hidden, and if it was selected
             // the first entry is chosen.
-            if (iResolution == 100)
+            if (iResolution == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {

@@ -1339,11 +1339,11 @@ namespace ADF2Setting
             bool bEnable = false;
             // Modes 0 and 1 are color and gray. In multi-color output the option is available when
             // any color or gray output is on; line art alone disables it.
-            if (iScanMode == 0 || iScanMode == 1)
+            if (iScanMode == MainWindow.SM_COLOR || iScanMode == MainWindow.SM_GRAY)
             {
                 bEnable = true;
             }
-            else if (iScanMode == 3)//IDF_MULTI_COLOR_OUTPUT
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT)//IDF_MULTI_COLOR_OUTPUT
             {
                 if ((bool)chkFrontSideColor.IsChecked)
                     bEnable = true;
@@ -1450,7 +1450,7 @@ namespace ADF2Setting
 
             // Compression applies only in color or gray mode, only to entries containing "jpg" or
             // "pdf" (a "PDF/A(*.pdf)" entry counts), and only while searchable PDF is off.
-            if (cboScanMode.SelectedIndex == 0 || cboScanMode.SelectedIndex == 1)//color & gray
+            if (cboScanMode.SelectedIndex == MainWindow.SM_COLOR || cboScanMode.SelectedIndex == MainWindow.SM_GRAY)//color & gray
             {
                 if (strFileTypeContent.ToLower().Contains("jpg") ||
                     strFileTypeContent.ToLower().Contains("pdf"))
@@ -1485,11 +1485,11 @@ namespace ADF2Setting
             bool bEnable = false;
             // Dropout applies to gray and line art, or to multi-color output when any gray or
             // line-art output is on. Color alone disables it.
-            if (cboScanMode.SelectedIndex == 1) //Gray
+            if (cboScanMode.SelectedIndex == MainWindow.SM_GRAY) //Gray
                 bEnable = true;
-            else if (cboScanMode.SelectedIndex == 2) //Line Art
+            else if (cboScanMode.SelectedIndex == MainWindow.SM_LINEART) //Line Art
                 bEnable = true;
-            else if (cboScanMode.SelectedIndex == 3) //Multi Output
+            else if (cboScanMode.SelectedIndex == MainWindow.SM_MULTICOLOROUTPUT) //Multi Output
             {
                 if ((bool)chkFrontSideGray.IsChecked)
                     bEnable = true;
@@ -1607,7 +1607,7 @@ namespace ADF2Setting
             // bEnable true here means the option is switched off, for a flatbed source above 600
             // dpi or at exactly 100 dpi.
             if ((strSource.ToLower().Contains("flatbed") && iResolution > 600)
-                || iResolution == 100)
+                || iResolution == MainWindow.SR_100)
                 bEnable = true;
 
             if (bEnable == true)
@@ -1629,7 +1629,7 @@ namespace ADF2Setting
             // the selection falls back to index 0. Items are matched by index to
             // m_strScanSettings_DocumentOrientation, so the combo must have been built from that
             // array.
-            if (iResolution == 100)
+            if (iResolution == MainWindow.SR_100)
             {
                 for (int i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {
@@ -1765,7 +1765,7 @@ namespace ADF2Setting
             // At 100 dpi the A5, A6, B5 and B6 entries, tagged "A5B5", are hidden. If one of them
             // is selected, the size falls back to Auto at index 0, which raises
             // cboScanSize_SelectionChanged.
-            if (iScanResolution == 100)
+            if (iScanResolution == MainWindow.SR_100)
             {
                 for (i = 0; i < cboScanSize.Items.Count; i++)
                 {
@@ -1960,11 +1960,11 @@ namespace ADF2Setting
             // gray output on.
             int iScanMode = MainWindow.mySelf.m_intScanSettings_ScanMode;
             bool bEnable = false;
-            if (iScanMode == 0 || iScanMode == 1)
+            if (iScanMode == MainWindow.SM_COLOR || iScanMode == MainWindow.SM_GRAY)
             {
                 bEnable = true;
             }
-            else if (iScanMode == 3)//IDF_MULTI_COLOR_OUTPUT
+            else if (iScanMode == MainWindow.SM_MULTICOLOROUTPUT)//IDF_MULTI_COLOR_OUTPUT
             {
                 if ((bool)chkFrontSideColor.IsChecked)
                     bEnable = true;
@@ -2003,7 +2003,7 @@ namespace ADF2Setting
             // Index 3 is the multi-color output entry of the scan mode list. Entering it turns on
             // every output for the front and, for a duplex source, the rear. Leaving it turns all
             // of them off. Earlier per-output choices are not kept across a mode or source change.
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)//IDF_MULTI_COLOR_OUTPUT
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)//IDF_MULTI_COLOR_OUTPUT
             {
                 MainWindow.mySelf.m_intScanSettings_MultiPageOutput = 1;
                 gridMultiPageOutput.IsEnabled = true;

@@ -1514,11 +1514,11 @@ namespace ADF2Setting
         {
             bool bYes = false;
 
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 0 || MainWindow.mySelf.m_intScanSettings_ScanMode == 1)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_COLOR || MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_GRAY)
             {
                 bYes = true;
             }
-            else if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            else if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideColor.IsChecked == true)
                     bYes = true;
@@ -1663,7 +1663,7 @@ namespace ADF2Setting
             // Compression applies only to colour or gray scans saved as JPG or PDF without
             // searchable text. During load, before cboScanMode has a selection, the index is -1
             // and the slider stays disabled.
-            if ((cboScanMode.SelectedIndex == 0) || (cboScanMode.SelectedIndex == 1))
+            if ((cboScanMode.SelectedIndex == MainWindow.SM_COLOR) || (cboScanMode.SelectedIndex == MainWindow.SM_GRAY))
             {
                 if (strCurrentType.ToLower().Contains("jpg") || //JPG
                     strCurrentType.ToLower().Contains("pdf"))   //PDF
@@ -1699,11 +1699,11 @@ namespace ADF2Setting
             // Colour dropout applies to gray or lineart output: in mode 1 or 2, or in multi output
             // when any side outputs gray or lineart. Colour alone disables it and clears the
             // advanced box.
-            if ((iMode == 1) || (iMode == 2)) // gray , lineart
+            if ((iMode == MainWindow.SM_GRAY) || (iMode == MainWindow.SM_LINEART)) // gray , lineart
             {
                 bColorDropout = true;
             }
-            else if (iMode == 3)
+            else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideGray.IsChecked == true)
                     bColorDropout = true;
@@ -1820,7 +1820,7 @@ namespace ADF2Setting
         {
             // Mode 3 is multi output. Entering it checks all three outputs on every scanned side,
             // and any other mode clears and locks them. Earlier per-side choices are not kept.
-            if (MainWindow.mySelf.m_intScanSettings_ScanMode == 3)
+            if (MainWindow.mySelf.m_intScanSettings_ScanMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 MainWindow.mySelf.m_intScanSettings_MultiPageOutput = 1;
                 gridMultiPageOutput.IsEnabled = true;
@@ -1924,7 +1924,7 @@ namespace ADF2Setting
             // At 100 dpi, A5, A6, B5 and B6 are hidden. If one of them was selected, the size
             // falls back to Auto at index 0, which fires the size handler. Any other resolution
             // shows them again.
-            if (resolution == 100)
+            if (resolution == MainWindow.SR_100)
             {
                 for (i = 0; i < cboScanSize.Items.Count; i++)
                 {
@@ -2127,11 +2127,11 @@ namespace ADF2Setting
             // Contrast is usable in colour or gray mode, or in multi output with any colour or
             // gray side. When it is disabled, the slider resets to 0 and its handler stores 0 as
             // the contrast.
-            if (iModel == 0 || iModel == 1)
+            if (iModel == MainWindow.SM_COLOR || iModel == MainWindow.SM_GRAY)
             {
                 bColor = true;
             }
-            else if (iModel == 3)
+            else if (iModel == MainWindow.SM_MULTICOLOROUTPUT)
             {
                 if (chkFrontSideColor.IsChecked == true)
                     bColor = true;
@@ -2242,7 +2242,7 @@ namespace ADF2Setting
 
             // When this flag is set, punch-hole removal is unavailable: on flatbed above 600 dpi,
             // or at 100 dpi on any source. The option is then cleared and stored as 0.
-            if ((strSource.ToLower().Contains("flatbed") && (resolution > 600)) || (resolution == 100))
+            if ((strSource.ToLower().Contains("flatbed") && (resolution > 600)) || (resolution == MainWindow.SR_100))
                 bEnable = true;
 
             if (bEnable)
@@ -2267,7 +2267,7 @@ namespace ADF2Setting
             // At 100 dpi the text-orientation detection entry is hidden, and if it was selected
             // the orientation falls back to index 0. Entries are matched by the untranslated names
             // in m_strScanSettings_DocumentOrientation, not by their labels.
-            if (resolution == 100)
+            if (resolution == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {
