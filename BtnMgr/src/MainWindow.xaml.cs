@@ -1648,14 +1648,14 @@ namespace BtnMgr
                     System.Drawing.Icon img = GetFileIcon(strPath);
                     System.Windows.Media.ImageSource imgSrc;
 
-                    System.Drawing.Bitmap m_Bitmap = img.ToBitmap();
-                    IntPtr m_IntPtr = m_Bitmap.GetHbitmap();
+                    System.Drawing.Bitmap bmpIcon = img.ToBitmap();
+                    IntPtr hBitmap = bmpIcon.GetHbitmap();
                     imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap
-                       (m_IntPtr, IntPtr.Zero, Int32Rect.Empty,
+                       (hBitmap, IntPtr.Zero, Int32Rect.Empty,
                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
                     // CreateBitmapSourceFromHBitmap copies the pixels, so the GDI bitmap can be
                     // deleted right away. Without this, every hover would leak a GDI handle.
-                    DeleteObject(m_IntPtr);
+                    DeleteObject(hBitmap);
 
                     Image_Icon.Source = imgSrc;
                     Image_Alart.Source = null;
@@ -1774,12 +1774,12 @@ namespace BtnMgr
                     System.Drawing.Icon img = GetFileIcon(strPath);
                     System.Windows.Media.ImageSource imgSrc;
 
-                    System.Drawing.Bitmap m_Bitmap = img.ToBitmap();
-                    IntPtr m_IntPtr = m_Bitmap.GetHbitmap();
+                    System.Drawing.Bitmap bmpIcon = img.ToBitmap();
+                    IntPtr hBitmap = bmpIcon.GetHbitmap();
                     imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap
-                       (m_IntPtr, IntPtr.Zero, Int32Rect.Empty,
+                       (hBitmap, IntPtr.Zero, Int32Rect.Empty,
                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                    DeleteObject(m_IntPtr);
+                    DeleteObject(hBitmap);
 
                     Image_Icon.Source = imgSrc;
                     Image_Alart.Source = null;
@@ -1861,12 +1861,12 @@ namespace BtnMgr
                     System.Drawing.Icon img = GetFileIcon(strPath);
                     System.Windows.Media.ImageSource imgSrc;
 
-                    System.Drawing.Bitmap m_Bitmap = img.ToBitmap();
-                    IntPtr m_IntPtr = m_Bitmap.GetHbitmap();
+                    System.Drawing.Bitmap bmpIcon = img.ToBitmap();
+                    IntPtr hBitmap = bmpIcon.GetHbitmap();
                     imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap
-                       (m_IntPtr, IntPtr.Zero, Int32Rect.Empty,
+                       (hBitmap, IntPtr.Zero, Int32Rect.Empty,
                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                    DeleteObject(m_IntPtr);
+                    DeleteObject(hBitmap);
 
                     Image_Icon.Source = imgSrc;
                     Image_Alart.Source = null;
@@ -1910,12 +1910,12 @@ namespace BtnMgr
                         System.Drawing.Icon img = GetFileIcon(strPath);
                         System.Windows.Media.ImageSource imgSrc;
 
-                        System.Drawing.Bitmap m_Bitmap = img.ToBitmap();
-                        IntPtr m_IntPtr = m_Bitmap.GetHbitmap();
+                        System.Drawing.Bitmap bmpIcon = img.ToBitmap();
+                        IntPtr hBitmap = bmpIcon.GetHbitmap();
                         imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap
-                           (m_IntPtr, IntPtr.Zero, Int32Rect.Empty,
+                           (hBitmap, IntPtr.Zero, Int32Rect.Empty,
                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                        DeleteObject(m_IntPtr);
+                        DeleteObject(hBitmap);
 
                         Image_Icon.Source = imgSrc;
                     }
@@ -1967,12 +1967,12 @@ namespace BtnMgr
                         System.Drawing.Icon img = GetFileIcon(strPath);
                         System.Windows.Media.ImageSource imgSrc;
 
-                        System.Drawing.Bitmap m_Bitmap = img.ToBitmap();
-                        IntPtr m_IntPtr = m_Bitmap.GetHbitmap();
+                        System.Drawing.Bitmap bmpIcon = img.ToBitmap();
+                        IntPtr hBitmap = bmpIcon.GetHbitmap();
                         imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap
-                           (m_IntPtr, IntPtr.Zero, Int32Rect.Empty,
+                           (hBitmap, IntPtr.Zero, Int32Rect.Empty,
                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                        DeleteObject(m_IntPtr);
+                        DeleteObject(hBitmap);
 
                         Image_Icon.Source = imgSrc;
                     }
@@ -2016,24 +2016,24 @@ namespace BtnMgr
         private System.Drawing.Icon GetFileIcon(string strFilePath)
         {
             SHFILEINFO shinfo = new SHFILEINFO();
-            System.Drawing.Icon m_Icon = null;
+            System.Drawing.Icon icon = null;
 
             // 取得檔案在系統圖示清單中的索引
             SHGetFileInfo(strFilePath, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), SHGFI_SYSICONINDEX);
 
-            int t = shinfo.iIcon.ToInt32();
+            int nIconIndex = shinfo.iIcon.ToInt32();
 
             // 取得系統的 48x48 圖示清單 (IImageList)
-            Guid m_Guid = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
-            IntPtr m_IntPtr;
-            if (SHGetImageList(SHIL.ExtraLarge, ref m_Guid, out m_IntPtr) == 0)
+            Guid iidImageList = new Guid("46EB5926-582E-4017-9FDF-E8998DAA0950");
+            IntPtr hImageList;
+            if (SHGetImageList(SHIL.ExtraLarge, ref iidImageList, out hImageList) == 0)
             {
                 // get the icon from the list
-                IntPtr hIcon = ImageList_GetIcon(m_IntPtr, t, ILD.Normal);
-                m_Icon = System.Drawing.Icon.FromHandle(hIcon);
+                IntPtr hIcon = ImageList_GetIcon(hImageList, nIconIndex, ILD.Normal);
+                icon = System.Drawing.Icon.FromHandle(hIcon);
             }
 
-            return m_Icon;
+            return icon;
         }
 
         #region "Button Selection and operation"
