@@ -17,7 +17,7 @@ namespace ScannerSuite.Tests
         /// As BelleRex (white background) and WpfPanel3 (black background) set it up: 150 dpi, colour,
         /// sheet-fed source 1.
         /// </summary>
-        private static ImageProcess Page(bool crop, bool deskew, bool blank, bool whiteBackground = true)
+        private static ImageProcess Processor(bool crop, bool deskew, bool blank, bool whiteBackground = true)
         {
             ImageProcess ip = new ImageProcess(150, 2, 0, 0, whiteBackground);
             ip.ImageProcessSetting(crop, deskew, blank, false, false, false, false, false, NS_LANGUAGE_ALL, 1, 0, 0);
@@ -46,7 +46,7 @@ namespace ScannerSuite.Tests
         {
             Bitmap src = TestPages.Scan(Color.White, WhiteScan, 3, Point.Empty, 6);
             Bitmap dst = src;
-            Assert.Equal(0, Page(true, true, true).OneImageProcess(src, ref dst));
+            Assert.Equal(0, Processor(true, true, true).OneImageProcess(src, ref dst));
 
             Assert.NotSame(src, dst);
             AssertLevelRows(dst);
@@ -59,7 +59,7 @@ namespace ScannerSuite.Tests
         {
             Bitmap src = TestPages.Scan(Color.Black, new Size(1275, 1650), -2.5f, new Point(150, 100), 0);
             Bitmap dst = src;
-            Assert.Equal(0, Page(true, true, false, false).OneImageProcess(src, ref dst));
+            Assert.Equal(0, Processor(true, true, false, false).OneImageProcess(src, ref dst));
 
             AssertLevelRows(dst);
             Assert.InRange(dst.Width, 870, 910);
@@ -80,16 +80,16 @@ namespace ScannerSuite.Tests
         {
             Bitmap blank = TestPages.Plain(850, 1100, Color.White);
             Bitmap dst = blank;
-            Assert.Equal(1, Page(false, false, true).OneImageProcess(blank, ref dst));
+            Assert.Equal(1, Processor(false, false, true).OneImageProcess(blank, ref dst));
             Assert.Null(dst);
             // A blank grey name card is blank too.
             Bitmap grey = TestPages.Plain(354, 216, Color.FromArgb(200, 200, 200));
             dst = grey;
-            Assert.Equal(1, Page(false, false, true).OneImageProcess(grey, ref dst));
+            Assert.Equal(1, Processor(false, false, true).OneImageProcess(grey, ref dst));
 
             Bitmap page = TestPages.Scan(Color.White, WhiteScan, 0, Point.Empty, 6);
             dst = page;
-            Assert.Equal(0, Page(false, false, true).OneImageProcess(page, ref dst));
+            Assert.Equal(0, Processor(false, false, true).OneImageProcess(page, ref dst));
             Assert.Same(page, dst);
         }
 
