@@ -27,10 +27,10 @@ namespace ADF2Setting
             lblQuestion.Content = local.GetString("strSelectNameFormat");
             txtAnswer.Text = "test0000";
             txtAnswer.MaxLength = 20;
-            string str1 = local.GetString("strExample");
+            string strExample = local.GetString("strExample");
             // The example shows the prefix followed by a six-digit counter and the extension, e.g.
             // "test0000" gives "test0000000001.jpg".
-            txtFileNameExample.Text = str1 + " " + txtAnswer.Text.ToString() + "000001.jpg";
+            txtFileNameExample.Text = strExample + " " + txtAnswer.Text.ToString() + "000001.jpg";
         }
 
         public NameDialog(string question, string defaultAnswer = "")
@@ -46,8 +46,8 @@ namespace ADF2Setting
 
             txtAnswer.Text = defaultAnswer;
             txtAnswer.MaxLength = 20;
-            string str1 = local.GetString("strExample");
-            txtFileNameExample.Text = str1+" " + txtAnswer.Text.ToString() + "000001.jpg";
+            string strExample = local.GetString("strExample");
+            txtFileNameExample.Text = strExample+" " + txtAnswer.Text.ToString() + "000001.jpg";
         }
 
         private void UpdateLocalizeUI()

@@ -1507,11 +1507,11 @@ namespace ADF2Setting
             int i;
             // cboScanResolution items line up by index with szResolution, whose entries are dpi
             // numbers as strings.
-            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
+            Int32 iDpi = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
 
             // At 100 dpi every "A5B5"-tagged size is hidden. A selection on one of them falls back
             // to index 0.
-            if (iResIndex == MainWindow.SR_100)
+            if (iDpi == MainWindow.SR_100)
             {
                 for (i = 0; i < cboScanSize.Items.Count; i++)
                 {
@@ -1809,13 +1809,13 @@ namespace ADF2Setting
         {
             bool bEnablePunchHolesRemoval = false;
 
-            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
+            Int32 iDpi = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
             string strScanSource = MainWindow.mySelf.m_strScanSettings_ScanSource[MainWindow.mySelf.m_intScanSettings_ScanSource];
 
             // When true, punch-hole removal is forced off. && binds tighter than ||, so this reads
             // (flatbed and above 600 dpi) or exactly 100 dpi. For example, 1200 dpi on a sheet
             // feeder keeps the box enabled.
-            if (strScanSource.ToLower().Contains("flatbed") && iResIndex > 600 || iResIndex == MainWindow.SR_100)
+            if (strScanSource.ToLower().Contains("flatbed") && iDpi > 600 || iDpi == MainWindow.SR_100)
                 bEnablePunchHolesRemoval = true;
 
             // True here means forced off, so both the checkbox and the shared flag are cleared.
@@ -1833,11 +1833,11 @@ namespace ADF2Setting
         private void vSetDocumentOrientation()
         {
             int i;
-            Int32 iResIndex = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
+            Int32 iDpi = System.Convert.ToInt32(szResolution[cboScanResolution.SelectedIndex]);
 
             // At 100 dpi the text-orientation-detection entry is hidden. A selection on it falls
             // back to index 0.
-            if (iResIndex == MainWindow.SR_100)
+            if (iDpi == MainWindow.SR_100)
             {
                 for (i = 0; i < MainWindow.mySelf.m_strScanSettings_DocumentOrientation.Length; i++)
                 {

@@ -2078,13 +2078,13 @@ namespace ADF2Setting
              * user select 100 dpi. All the A5,B5 size will disable
              * Disable/Enable scan size from A5 to B5, no matter what mode user selected.
              */
-            int intScanSize;
+            int intResolution;
             int intCount;
             // Resolution entries must parse as integers. At 100 dpi every "A5B5" item is hidden
             // and disabled and a selected one moves to Auto; other resolutions show them again.
-            intScanSize = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
+            intResolution = Convert.ToInt32(MainWindow.mySelf.m_strScanSettings_ScanResolution[cboScanResolution.SelectedIndex]);
 
-            if (intScanSize == MainWindow.SR_100)
+            if (intResolution == MainWindow.SR_100)
             {
                 for (intCount = 0; intCount < cboScanSize.Items.Count; intCount++)
                 {

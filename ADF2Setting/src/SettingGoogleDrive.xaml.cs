@@ -1197,14 +1197,14 @@ namespace ADF2Setting
             }
             else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
-                bool b1 = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
-                bool b2 = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
-                bool b3 = chkRearSideColor.IsChecked.GetValueOrDefault(false);
-                bool b4 = chkRearSideGray.IsChecked.GetValueOrDefault(false);
-                if (b1) bEnable = true;
-                if (b2) bEnable = true;
-                if (b3) bEnable = true;
-                if (b4) bEnable = true;
+                bool bFrontColor = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
+                bool bFrontGray = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
+                bool bRearColor = chkRearSideColor.IsChecked.GetValueOrDefault(false);
+                bool bRearGray = chkRearSideGray.IsChecked.GetValueOrDefault(false);
+                if (bFrontColor) bEnable = true;
+                if (bFrontGray) bEnable = true;
+                if (bRearColor) bEnable = true;
+                if (bRearGray) bEnable = true;
             }
             if (bEnable)
             {
@@ -1770,14 +1770,14 @@ namespace ADF2Setting
             }
             else if (iMode == MainWindow.SM_MULTICOLOROUTPUT)
             {
-                bool b1 = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
-                bool b2 = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
-                bool b3 = chkRearSideColor.IsChecked.GetValueOrDefault(false);
-                bool b4 = chkRearSideGray.IsChecked.GetValueOrDefault(false);
-                if (b1) bEnable = true;
-                if (b2) bEnable = true;
-                if (b3) bEnable = true;
-                if (b4) bEnable = true;
+                bool bFrontColor = chkFrontSideColor.IsChecked.GetValueOrDefault(false);
+                bool bFrontGray = chkFrontSideGray.IsChecked.GetValueOrDefault(false);
+                bool bRearColor = chkRearSideColor.IsChecked.GetValueOrDefault(false);
+                bool bRearGray = chkRearSideGray.IsChecked.GetValueOrDefault(false);
+                if (bFrontColor) bEnable = true;
+                if (bFrontGray) bEnable = true;
+                if (bRearColor) bEnable = true;
+                if (bRearGray) bEnable = true;
             }
             if (bEnable)
             {
