@@ -181,7 +181,7 @@ namespace ScannerImage
             // green, red, with rows Stride bytes apart.
             BitmapData srcData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
             IntPtr ptrFirstPixel = srcData.Scan0;
-            Func<int, bool> IsLeftDarkR, IsTopDarkC;
+            Func<int, bool> IsCleanRow, IsCleanColumn;
             Func<int, int, bool> IsTopPlusShadow, IsBottomPlusShadow, IsLeftMin50Shadow, IsRightMin50Shadow;
             {
                 byte* pdata = (byte*)(void*)ptrFirstPixel;
@@ -217,7 +217,7 @@ namespace ScannerImage
                 // of the two rows below. For example, 200 + 200 above against 150 + 150 below
                 // gives 100, which exceeds 50. The scan continues after the first hit so that lx
                 // can be set.
-                IsLeftDarkR = r =>
+                IsCleanRow = r =>
                 {
                     int iPointNum = 0;
                     int dev0 = 0, dev1 = 0, dev2 = 0;
@@ -271,12 +271,12 @@ namespace ScannerImage
                     }
                     return true;
                 };
-                // Column test built like IsLeftDarkR, but it compares the two columns left and
+                // Column test built like IsCleanRow, but it compares the two columns left and
                 // right of c. A single isolated hit is forgotten when the next pixel misses, so at
                 // least two hits in a row are needed. Once two are found, a hit that is not a
                 // downward shadow ends the test at that row, which is stored in hy. Otherwise the
                 // test ends after more than 10 hits.
-                IsTopDarkC = c =>
+                IsCleanColumn = c =>
                 {
                     int iPointNum = 0;
                     int dev0 = 0, dev1 = 0, dev2 = 0;
@@ -521,7 +521,7 @@ namespace ScannerImage
             for (k = nBeginWHPosLim; k < nHeight - nBeginWHPosLim; k++)//scanr
             {
                 topmost = k;
-                if (!IsLeftDarkR(k))
+                if (!IsCleanRow(k))
                 {
                     g_cTop.nX = lx;
                     break;
@@ -556,7 +556,7 @@ namespace ScannerImage
             for (n = nHeight - nBeginWHPosLim - 1; n >= nBeginWHPosLim; n--)//scanr
             {
                 bottommost = n;
-                if (!IsLeftDarkR(n))
+                if (!IsCleanRow(n))
                 {
                     g_cBottom.nX = lx;
                     break;
@@ -584,12 +584,12 @@ namespace ScannerImage
             leftmost = 0;
             rightmost = bmp.Width - 1;
             int m;
-            // Leftmost is the first column from the left that fails IsTopDarkC. hy then holds the
+            // Leftmost is the first column from the left that fails IsCleanColumn. hy then holds the
             // row where that column's test ended, and it is used as the row for the shadow walk.
             for (m = nBeginWHPosLim; m < nWidth - nBeginWHPosLim; m++)//scanr
             {
                 leftmost = m;
-                if (!IsTopDarkC(m))
+                if (!IsCleanColumn(m))
                 {
                     g_cLeft.nY = hy;
                     break;
@@ -608,7 +608,7 @@ namespace ScannerImage
             for (h = nWidth - nBeginWHPosLim - 1; h >= nBeginWHPosLim; h--)//scanr
             {
                 rightmost = h;
-                if (!IsTopDarkC(h))
+                if (!IsCleanColumn(h))
                 {
                     g_cRight.nY = hy;
                     break;
@@ -656,14 +656,14 @@ namespace ScannerImage
             nthreshold = 30;
             BitmapData inputData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
             IntPtr ptrFirstPixel = inputData.Scan0;
-            Func<int, bool> IsLeftDarkR, IsTopDarkC;
+            Func<int, bool> IsCleanRow, IsCleanColumn;
             {
                 byte* pdata = (byte*)(void*)ptrFirstPixel;
                 // A row is clean only if every pixel has all channels at 100 or above and differs
                 // by at most 30 from the row below in each channel. The first failing pixel's
                 // column goes to tmpDataX. Because it reads row r + 1, the callers never pass the
                 // last row.
-                IsLeftDarkR = r =>
+                IsCleanRow = r =>
                 {
                     int iPointNum = 0;
                     for (int i = 0; i < w; i++)
@@ -706,9 +706,9 @@ namespace ScannerImage
                     }
                     return true;
                 };
-                // This is the column form of IsLeftDarkR. It compares column c with column c + 1
+                // This is the column form of IsCleanRow. It compares column c with column c + 1
                 // and leaves the first failing row in tmpDataY.
-                IsTopDarkC = c =>
+                IsCleanColumn = c =>
                 {
                     int iPointNum = 0;
                     for (int j = 0; j < h; j++)
@@ -759,7 +759,7 @@ namespace ScannerImage
             // content.
             for (k = 1; k < h - 1; k++)
             {
-                if (!IsLeftDarkR(k))
+                if (!IsCleanRow(k))
                 {
                     g_cTop.nX = tmpDataX;
                     break;
@@ -780,7 +780,7 @@ namespace ScannerImage
             // The scan starts at h - 2 because the row test reads the row below.
             for (b = h - 2; b >= 0; b--)//scanr
             {
-                if (!IsLeftDarkR(b))
+                if (!IsCleanRow(b))
                 {
                     g_cBottom.nX = tmpDataX;
                     break;
@@ -804,7 +804,7 @@ namespace ScannerImage
             // Leftmost is the last clean column from the left. It stays 0 if column 1 has content.
             for (m = 1; m < w - 1; m++)//scanr
             {
-                if (!IsTopDarkC(m))
+                if (!IsCleanColumn(m))
                 {
                     g_cLeft.nY = tmpDataY;
                     break;
@@ -815,7 +815,7 @@ namespace ScannerImage
             int n;
             for (n = w - 2; n >= 0; n--)//scanr
             {
-                if (!IsTopDarkC(n))
+                if (!IsCleanColumn(n))
                 {
                     g_cRight.nY = tmpDataY;
                     break;
