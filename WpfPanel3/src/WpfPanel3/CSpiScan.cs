@@ -141,7 +141,7 @@ namespace WpfPanel3
         /// </summary>
         private String m_strTempPath = String.Empty;
 
-        private int m_ScanMode = 2; 
+        private int m_ScanMode = (int)UIImageBitType.ImgColor; 
         private int m_nThreshold = 128;
         private int m_nFilterThreshold = 40;
 		private int m_nResolution=200;
@@ -240,7 +240,7 @@ namespace WpfPanel3
                             m_bIsFinishScan = true;
                             m_bPreviewScan = false;
                             // image quantization 
-                            int nBitType = 2; // Color
+                            int nBitType = (int)UIImageBitType.ImgColor; // Color
                             // These labels pick the preview's bit type; a label that matches none,
                             // or none listed for the mode (multi-colour, 3), keeps 2.
                             if (Prescan.scanUI.m_strScanUI_ScanMode.ElementAtOrDefault(Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode) == "Color")
@@ -631,7 +631,7 @@ namespace WpfPanel3
             else
                 m_AutoCrop = false;
             
-            if (Prescan.scanUI.m_nRentelixIni_SettingSection_Orientation == 4)
+            if (Prescan.scanUI.m_nRentelixIni_SettingSection_Orientation == (int)OrientationType.Auto)
                 m_bIsAutoRotation = true;
             else
                 m_bIsAutoRotation = false;

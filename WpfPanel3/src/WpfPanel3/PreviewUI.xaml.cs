@@ -251,19 +251,19 @@ namespace WpfPanel3
             int brightness = 0;
             float fGamma = 1.0f;
 
-            if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == 0)
+            if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == (int)PanelScanApp.Module.OriginalImageType.LineArt)
             {
                 contrast = 33;
                 brightness = -15;
                 fGamma = 2.0f;
             }
-            else if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == 1)
+            else if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == (int)PanelScanApp.Module.OriginalImageType.Photo)
             {
                 contrast = 14;
                 brightness = -8;
                 fGamma = 2.2f;
             }
-            else if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == 2)
+            else if (Prescan.scanUI.ComboBox_DocType.SelectedIndex == (int)PanelScanApp.Module.OriginalImageType.Custom)
             {
                 contrast = 22;
                 brightness = -4;
@@ -307,7 +307,7 @@ namespace WpfPanel3
                 // A pixel turns white only if byte 1 exceeds 128 plus the threshold: above 178
                 // with original type 0, above 128 otherwise. Everything else turns black.
                 int nWhiteBlackThrehold = 50;
-                if (Prescan.scanUI.m_nRentelixIni_SettingSection_OriginalType != 0)
+                if (Prescan.scanUI.m_nRentelixIni_SettingSection_OriginalType != (int)PanelScanApp.Module.OriginalImageType.LineArt)
                     nWhiteBlackThrehold = 0;
                 for (int ny = 0; ny < height; ny++)
                 {

@@ -310,11 +310,11 @@ namespace WpfPanel3
                     // Combo index to preview code: Color 0 → 2, Gray 1 → 1, BnW 2 → 0. Custom (3)
                     // keeps the default 2.
                     int nScanMode = 2;                 
-                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 0) // Color
+                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Color) // Color
                         nScanMode = 2;  // Color
-                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 1) // Gray
+                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Grayscale) // Gray
                         nScanMode = 1;  // Gray
-                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 2) // BnW
+                    if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite) // BnW
                         nScanMode = 0;  // BnW
                     Prescan.previewUI.DisplayPreviewImageByScanMode(nScanMode);
                 }
@@ -601,7 +601,7 @@ namespace WpfPanel3
                 //add new item
                 ComboBox_ScanMode.Items.Add(newItem);
             }
-            m_nRentelixIni_SettingSection_ScanMode = 0;
+            m_nRentelixIni_SettingSection_ScanMode = (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Color;
 
             // Paper size
             Label_ScanSize.Content = local.GetString("strScanSize");
@@ -675,7 +675,7 @@ namespace WpfPanel3
                 //add new item
                 ComboBox_DocType.Items.Add(newItem);
             }
-            m_nRentelixIni_SettingSection_OriginalType = 0; // Text
+            m_nRentelixIni_SettingSection_OriginalType = (int)PanelScanApp.Module.OriginalImageType.LineArt; // Text
 
             // Background Color Dropout
             Label_ColorDropout.Content = local.GetString("strColorDropout");
@@ -691,7 +691,7 @@ namespace WpfPanel3
                 //add new item
                 ComboBox_ColorDropout.Items.Add(newItem);
             }
-            m_nRentelixIni_SettingSection_ColorDropout = 0;
+            m_nRentelixIni_SettingSection_ColorDropout = (int)PanelScanApp.Module.UIDropoutColor.None;
             Console.WriteLine("SetupUIControlContent Initialize.");
 
             SetupUIGroupControlContent();
@@ -908,7 +908,7 @@ namespace WpfPanel3
             ComboBox_ColorDropout.SelectedIndex = m_nRentelixIni_SettingSection_ColorDropout;
 
             // Scan Mode
-            if (m_nRentelixIni_SettingSection_ScanMode == 2) // BnW
+            if (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite) // BnW
             {
                 Slider_Contrast.IsEnabled = false;
                 Slider_Contrast.Foreground = System.Windows.Media.Brushes.LightGray;
@@ -984,7 +984,7 @@ namespace WpfPanel3
                     } else
                     {
                         CheckBox_UltrasonicMultiFeedDetection.IsChecked = true;
-                        m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = 1;
+                        m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = (int)PanelScanApp.Module.UIStopScanAfterUltrasonicSetting.Enable;
                     }
                 
                 }
@@ -1005,7 +1005,7 @@ namespace WpfPanel3
             // writes the coerced value back to the field. A saved 150 becomes 100.
             Slider_FilterThreshold.Value = m_nRentelixIni_SettingSection_FilterThreshold;
             // Scan Area
-            if (m_nRentelixIni_SettingSection_ScanMode == 3) // Custom
+            if (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Mixmode) // Custom
             {
                 // Per-side outputs are never saved, so Custom always starts with every front
                 // output checked, and the back outputs checked only for duplex.
@@ -1272,8 +1272,8 @@ namespace WpfPanel3
             }
             
             // Improvement settings
-            if ((m_nRentelixIni_SettingSection_ScanMode == 1) || (m_nRentelixIni_SettingSection_ScanMode == 2) || 
-                (m_nRentelixIni_SettingSection_ScanMode == 3) )
+            if ((m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Grayscale) || (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite) || 
+                (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Mixmode) )
             {  // Gray / BnW / Custom
                 ComboBox_ColorDropout.IsEnabled = true;
                 ComboBox_ColorDropout.Foreground = System.Windows.Media.Brushes.Black;
@@ -1300,7 +1300,7 @@ namespace WpfPanel3
             }
 
             // Scan Area
-            if (m_nRentelixIni_SettingSection_ScanMode == 3) // Custom
+            if (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Mixmode) // Custom
             {
                 Grid_MultiColorFront.IsEnabled = true;
                 CheckBox_FrontColor.Foreground = System.Windows.Media.Brushes.Black;
@@ -1366,12 +1366,12 @@ namespace WpfPanel3
                 m_nRentelixIni_SettingSection_BackGray = 0;
                 m_nRentelixIni_SettingSection_BackBnW = 0;
             }
-            if ((m_nRentelixIni_SettingSection_ScanMode == 0) || (m_nRentelixIni_SettingSection_ScanMode == 1) || (m_nRentelixIni_SettingSection_ScanMode == 2))
+            if ((m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Color) || (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Grayscale) || (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite))
             {  // color / gray / lineart
                 Label_DocType.IsEnabled = true;
                 ComboBox_DocType.IsEnabled = true;
                 ComboBox_DocType.Foreground = System.Windows.Media.Brushes.Black;
-            } else if (m_nRentelixIni_SettingSection_ScanMode == 3) // Custom
+            } else if (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Mixmode) // Custom
             {
                 // In Custom mode, whether contrast, descreen and unsharp mask are available
                 // depends on which outputs are checked.
@@ -1403,7 +1403,7 @@ namespace WpfPanel3
                     }
                     m_nRentelixIni_SettingSection_ScanSize = 0;
                     ComboBox_ScanSize.SelectedIndex = m_nRentelixIni_SettingSection_ScanSize;
-                    m_nRentelixIni_SettingSection_OriginalType = 0;
+                    m_nRentelixIni_SettingSection_OriginalType = (int)PanelScanApp.Module.OriginalImageType.LineArt;
                     ComboBox_DocType.SelectedIndex = m_nRentelixIni_SettingSection_OriginalType;
                     m_nRentelixIni_SettingSection_AutoDeSkew = 1;
                     CheckBox_AutoDeSkew.IsChecked = true;
@@ -1417,7 +1417,7 @@ namespace WpfPanel3
                     // change.
                     m_nRentelixIni_SettingSection_ScanSize = 0;
                     ComboBox_ScanSize.SelectedIndex = m_nRentelixIni_SettingSection_ScanSize;
-                    m_nRentelixIni_SettingSection_OriginalType = 1;
+                    m_nRentelixIni_SettingSection_OriginalType = (int)PanelScanApp.Module.OriginalImageType.Photo;
                     ComboBox_DocType.SelectedIndex = m_nRentelixIni_SettingSection_OriginalType;
                     m_nRentelixIni_SettingSection_AutoDeSkew = 0;
                     CheckBox_AutoDeSkew.IsChecked = false;
@@ -1428,7 +1428,7 @@ namespace WpfPanel3
                 Slider_Brightness.Value = 0;
                 Slider_Contrast.Value = 0;
 
-                if (m_nRentelixIni_SettingSection_ScanMode == 2) // BnW
+                if (m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite) // BnW
                 {
                     Slider_Contrast.IsEnabled = false;
                     Slider_Contrast.Foreground = System.Windows.Media.Brushes.LightGray;
@@ -1450,11 +1450,11 @@ namespace WpfPanel3
             if (Prescan.previewUI != null)
             {
                 int nScanMode = 2; // default Color
-                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 0) // Color
+                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Color) // Color
                     nScanMode = 2;  // Color
-                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 1) // Gray
+                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Grayscale) // Gray
                     nScanMode = 1;  // Gray
-                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == 2) // BnW
+                if (Prescan.scanUI.m_nRentelixIni_SettingSection_ScanMode == (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_BlackWhite) // BnW
                     nScanMode = 0;  // BnW
                 Prescan.previewUI.DisplayPreviewImageByScanMode(nScanMode);
             }
@@ -1596,7 +1596,7 @@ namespace WpfPanel3
                 cb_Orietation4.IsEnabled = false;
                 cb_Orietation4.Visibility = System.Windows.Visibility.Collapsed;
                 // The selection is moved off item 4 because that item is now collapsed.
-                if (ComboBox_Orientation.SelectedIndex == 4)
+                if (ComboBox_Orientation.SelectedIndex == (int)PanelScanApp.Module.OrientationType.Auto)
                     ComboBox_Orientation.SelectedIndex = 0;
             } else
             {
@@ -1932,7 +1932,7 @@ namespace WpfPanel3
                 int nContrast1 = (int)this.Slider_Contrast.Value;
                 int nThreshold1 = 128;
                 int nTemp = 0;
-                if (m_nRentelixIni_SettingSection_OriginalType == 0)
+                if (m_nRentelixIni_SettingSection_OriginalType == (int)PanelScanApp.Module.OriginalImageType.LineArt)
                     nTemp = 50;
                 else
                     nTemp = 0;
@@ -2038,7 +2038,7 @@ namespace WpfPanel3
         private void CheckBox_UltrasonicMultiFeedDetection_Click(object sender, RoutedEventArgs e)
         {
             if ( CheckBox_UltrasonicMultiFeedDetection.IsChecked == true)
-                m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = 1; //On
+                m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = (int)PanelScanApp.Module.UIStopScanAfterUltrasonicSetting.Enable; //On
             else
                 m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = 0; //Off
         }
@@ -2610,7 +2610,7 @@ namespace WpfPanel3
         /// </summary>
         private void btnScanDefault_Click(object sender, RoutedEventArgs e)
         {
-            m_nRentelixIni_SettingSection_ScanMode = 0;  // Color
+            m_nRentelixIni_SettingSection_ScanMode = (int)PanelScanApp.Module.UISettingIniScanMode.ScanMode_Color;  // Color
             // Duplex is index 1 only when duplex is supported; otherwise index 0 is Simplex.
             if ( bADFDuplex == true)
                 m_nRentelixIni_SettingSection_ScanSource = 1;
@@ -2619,13 +2619,13 @@ namespace WpfPanel3
             m_nRentelixIni_SettingSection_ScanSize = 0;  // Auto
             m_nRentelixIni_SettingSection_ScanResolution = 1;
             m_nRentelixIni_SettingSection_Orientation = 0;  // None
-            m_nRentelixIni_SettingSection_OriginalType = 0;  // Text
-            m_nRentelixIni_SettingSection_ColorDropout = 0;  // None
+            m_nRentelixIni_SettingSection_OriginalType = (int)PanelScanApp.Module.OriginalImageType.LineArt;  // Text
+            m_nRentelixIni_SettingSection_ColorDropout = (int)PanelScanApp.Module.UIDropoutColor.None;  // None
 
             m_nRentelixIni_SettingSection_Brightness = 0;
             m_nRentelixIni_SettingSection_Contrast = 0;
             m_nRentelixIni_SettingSection_AutoBrightnessContrast = 0;  // False
-            m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = 1;  // True
+            m_nRentelixIni_SettingSection_UltrasonicMultiFeedDetection = (int)PanelScanApp.Module.UIStopScanAfterUltrasonicSetting.Enable;  // True
             m_nRentelixIni_SettingSection_StopScanWhenOverlap = 0;  // False
             m_nRentelixIni_SettingSection_BlankPageRemoval = 0;  // False
             m_nRentelixIni_SettingSection_AutoDeSkew = 1;  // True
@@ -3071,7 +3071,7 @@ namespace WpfPanel3
         {
             if (CheckBox_AdvancedSetting.IsChecked == true)
             {
-                m_nRentelixIni_SettingSection_AdvancedSetting = 1; // True
+                m_nRentelixIni_SettingSection_AdvancedSetting = (int)PanelScanApp.Module.UIAdvancedSetting.Enable; // True
                 Slider_FilterThreshold.IsEnabled = true;
                 Label_FilterThreshold.IsEnabled = true;
                 TextBox_Max.Foreground = System.Windows.Media.Brushes.Black;
