@@ -355,7 +355,7 @@ namespace WpfPanel3
                         break;
                     }
                 // next page scanned
-                case (int)ADF_RET_STATUS.ADF_DOUBLE_SHEETS_FEEDED:
+                case (int)ADF_RET_STATUS.ADF_PAGE_SCANNED:
                     {
                         // This status is handled as a page arriving while feeding continues.
                         // Clearing the flag keeps the worker polling even when its count has
@@ -423,7 +423,7 @@ namespace WpfPanel3
                         break;
                     }
                 // double feed occurred
-                case (int)ADF_RET_STATUS.ADF_PAGE_SCANNED:
+                case (int)ADF_RET_STATUS.ADF_DOUBLE_SHEETS_FEEDED:
                     {
                         // scanner finished, close driver
                         ADF_Close();

@@ -61,8 +61,8 @@ namespace PanelScanApp.Module
     public enum ADF_RET_STATUS
     {
         ADF_SCANNING_SUCCESS = 0,
-        ADF_PAGE_SCANNED = 5,
-        ADF_DOUBLE_SHEETS_FEEDED = 1,
+        ADF_PAGE_SCANNED = 1,
+        ADF_DOUBLE_SHEETS_FEEDED = 5,
         ADF_CHECK_PAPER = 3,
         ADF_SKEW_PAPER = 10,
         ADF_JAM_PAPER = 4,
