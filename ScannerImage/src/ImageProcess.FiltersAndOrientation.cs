@@ -638,17 +638,19 @@ namespace ScannerImage
         private static unsafe Bitmap UnsharpMaskOneStep(Bitmap sourceBitmap, double[,] filterMatrix,
                                                         double factor1=1.0, float factor2=1, int bias = 0, bool grayscale = false)
         {
-            // On any exception the catch returns the source bitmap, which may already be disposed
-            // or still locked depending on where the failure happened.
+            // On any exception the catch unlocks the source, releases the output and returns the
+            // source unfiltered.
+            BitmapData inputBD = null;
+            Bitmap filteredBitmap = null;
             try
             {
                 //Lock existing image for read process
-                BitmapData inputBD = sourceBitmap.LockBits(
+                inputBD = sourceBitmap.LockBits(
                     new Rectangle(0, 0, sourceBitmap.Width, sourceBitmap.Height),
                     ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
                 //Create image resulted
-                Bitmap filteredBitmap = new Bitmap(sourceBitmap.Width, sourceBitmap.Height, PixelFormat.Format24bppRgb);
+                filteredBitmap = new Bitmap(sourceBitmap.Width, sourceBitmap.Height, PixelFormat.Format24bppRgb);
 
                 //Create lock bit
                 BitmapData filteredBitmapData = filteredBitmap.LockBits(
@@ -781,6 +783,8 @@ namespace ScannerImage
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
+                if (inputBD != null) sourceBitmap.UnlockBits(inputBD);
+                filteredBitmap?.Dispose();
                 return sourceBitmap;
             }
         }
