@@ -1456,7 +1456,6 @@ namespace WpfPanel3
                     // are handled in the order the file system lists them.
                     files = directory.EnumerateFiles().Where(f => extensions.Contains(f.Extension.ToLower())).ToArray();
 
-                    nNotFinish = 0;
                     foreach (var file in files)
                     {
                         // check if image file fsize == 0, wait scanner module finished
@@ -1465,12 +1464,13 @@ namespace WpfPanel3
                             // if file size still 0, delete it
                             System.Diagnostics.Debug.WriteLine(file.Name + " image size <= 0.....");
                             // file.Length is the size captured when the folder was listed. A file
-                            // of 64 bytes or less is taken as still being written. Once the scan
-                            // is finished and nNotFinish has reached 5, it is deleted and counted
-                            // as handled; otherwise the worker waits 500 ms. Either way the pass
-                            // stops and the folder is listed again.
+                            // of 64 bytes or less is taken as still being written. nNotFinish
+                            // counts such passes until a page is ready. Once the scan is finished
+                            // and it has reached 5, the file is deleted and counted as handled;
+                            // otherwise the worker waits 500 ms. Either way the pass stops and the
+                            // folder is listed again.
                             nNotFinish++;
-                            if (m_bIsFinishScan && nNotFinish==5)
+                            if (m_bIsFinishScan && nNotFinish>=5)
                             {
                                 File.Delete(file.FullName);
                                 System.Diagnostics.Debug.WriteLine("File Delete ... " + file.Name + ", image size = " + file.Length);
