@@ -2450,9 +2450,9 @@ namespace WpfPanel3
 
         /// <summary>
         /// Serves the pipe "ImageProPipeTo" for one transfer. It accepts a single connection, reads
-        /// lines with a 200 ms pause between reads, and stops at "ImageTransferFinished". The
-        /// thread field is not cleared when this returns, so a new server starts only after a
-        /// Preview or Scan click resets it.
+        /// lines with a 200 ms pause between reads, and stops at "ImageTransferFinished" or when the
+        /// pipe closes. The thread field is not cleared when this returns, so a new server starts
+        /// only after a Preview or Scan click resets it.
         /// </summary>
         private void PipeServerStart()
         {
@@ -2473,7 +2473,8 @@ namespace WpfPanel3
 
                         while (true)
                         {
-                            temp = sr.ReadLine();
+                            // A closed pipe (null) ends the transfer as the finish line does.
+                            temp = sr.ReadLine() ?? "ImageTransferFinished";
                             if (temp != null)
                             {
                                 Debug.WriteLine("[ScanUI ImageTranfer Server] {0}: {1}", DateTime.Now, temp);
