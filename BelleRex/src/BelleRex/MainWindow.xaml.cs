@@ -402,12 +402,13 @@ namespace BelleRex
 
                 // Manual rotation is used only when auto rotation is off. For 90 and 270, the rear
                 // side turns the opposite way from the front, so both sides of a duplex sheet end
-                // up upright together. 180 is the same for both sides.
-                if ((ShareVars.m_bAutoRotation == false) && (ShareVars.m_nRotation == 1) && (nFrontOrRare == 0))     //AutoRotation not used 90
+                // up upright together; a single-side page (-1) turns as a front. 180 is the same
+                // for both sides.
+                if ((ShareVars.m_bAutoRotation == false) && (ShareVars.m_nRotation == 1) && (nFrontOrRare != 1))     //AutoRotation not used 90
                 {
                     bmpDst.RotateFlip(RotateFlipType.Rotate90FlipNone);
                 }
-                else if ((ShareVars.m_bAutoRotation == false) && (ShareVars.m_nRotation == 2) && (nFrontOrRare == 0))//AutoRotation not used 270 
+                else if ((ShareVars.m_bAutoRotation == false) && (ShareVars.m_nRotation == 2) && (nFrontOrRare != 1))//AutoRotation not used 270 
                 {
                     bmpDst.RotateFlip(RotateFlipType.Rotate270FlipNone);
                 }
