@@ -1903,16 +1903,18 @@ namespace WpfPanel3
                 System.Diagnostics.Debug.WriteLine("Image Process is finished.");
                 Prescan.scanUI.ScanImageReady((int)UIScanStatus.SCANNING_FINISHED, m_ScanMode, m_nThreshold, nSavedFiles, m_nResolution);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Any exception in the loop ends here. The batch stops, unhandled pages stay in
-                // the temp folder, and the UI gets SCANNING_FINISHED with the count saved so far,
-                // followed by the memory message.
-                ms.Close();
-                ms.Dispose();
+                // Any exception in the loop ends here, before the first page too (ms is then
+                // null). The batch stops, unhandled pages stay in the temp folder, and the UI gets
+                // SCANNING_FINISHED with the count saved so far, followed by the memory message
+                // unless a new scan or preview aborted the worker.
+                ms?.Close();
+                ms?.Dispose();
                 imageProcess.ImageProcessFinished();
                 Prescan.scanUI.ScanImageReady((int)UIScanStatus.SCANNING_FINISHED, m_ScanMode, m_nThreshold, nSavedFiles, m_nResolution);
-                MessageBox.Show(local.GetString("strInsufficientMemory"));
+                if (!(ex is ThreadAbortException))
+                    MessageBox.Show(local.GetString("strInsufficientMemory"));
             }
         }
 
