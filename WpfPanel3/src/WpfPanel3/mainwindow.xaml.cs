@@ -350,8 +350,14 @@ namespace WpfPanel3
             {
                 sliderValueChanged = false;
                 e.Handled = true;
+                // As in the slider handlers, only a flatbed preview is redrawn, and BnW keeps the
+                // threshold preview they drew.
+                if (Prescan.scanUI.m_strScanUI_ScanSource[Prescan.scanUI.m_nRentelixIni_SettingSection_ScanSource] != "Flatbed" || this.ComboBox_ScanMode.SelectedIndex == 2)
+                    return;
 
                 System.Drawing.Bitmap bitmap = this.GetPreviewImage();
+                if (bitmap == null)
+                    return;
                 System.Drawing.Bitmap bmTemp = SetBrightnessAndContrast( bitmap ,
                     m_nRentelixIni_SettingSection_Contrast, m_nRentelixIni_SettingSection_Brightness, 1);
                 Prescan.previewUI.Image_Preview.Source = CreateBitmapSourceFromBitmap(bmTemp);
@@ -2087,6 +2093,9 @@ namespace WpfPanel3
             m_nRentelixIni_SettingSection_Brightness = 0;
 
             System.Drawing.Bitmap bitmap = this.GetPreviewImage();
+            // Before any preview there is no image to redraw.
+            if (bitmap == null)
+                return;
             System.Drawing.Bitmap bmTemp;
             if (this.ComboBox_ScanMode.SelectedIndex == 2) //BnW
             {
