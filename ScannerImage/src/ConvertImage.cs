@@ -1183,7 +1183,7 @@ namespace ScannerImage
             try
             {
                 System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(srcfileName);
-                MemoryStream stream = new MemoryStream();
+                using MemoryStream stream = new MemoryStream();
                 bmp.Save(stream, System.Drawing.Imaging.ImageFormat.Tiff);
                 // The first call opens the multi-page TIFF and every later call appends a page.
                 // m_bIsFirstTiffPage is never set back to true, so one instance builds only one
@@ -1205,16 +1205,15 @@ namespace ScannerImage
                 else
                 {
                     // Each appended page is loaded from its own file. SaveAdd writes it at once,
-                    // so it is released right afterwards.
-                    System.Drawing.Image img = System.Drawing.Image.FromFile(srcfileName);
+                    // so it is released right afterwards, failed or not.
+                    bmp.Dispose();
+                    using System.Drawing.Image img = System.Drawing.Image.FromFile(srcfileName);
                     EncoderParameters myEncoderParameters = new EncoderParameters(2);
                     EncoderParameter myEncoderParameter = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
                     EncoderParameter myEncoderParameter2 = new EncoderParameter(Encoder.Compression, (long)EncoderValue.CompressionLZW);
                     myEncoderParameters.Param[0] = myEncoderParameter2;
                     myEncoderParameters.Param[1] = myEncoderParameter;
                     m_tiff.SaveAdd(img, myEncoderParameters);
-                    img.Dispose();
-                    bmp.Dispose();
                 }
             }
             catch (Exception ex)

@@ -640,7 +640,7 @@ namespace ScannerImage
             try
             {
                 Bitmap bmp = (Bitmap)Bitmap.FromFile(srcfileName);
-                System.IO.MemoryStream msImage = new System.IO.MemoryStream();
+                using System.IO.MemoryStream msImage = new System.IO.MemoryStream();
                 bmp.Save(msImage, System.Drawing.Imaging.ImageFormat.Tiff);
 
                 // The first call saves the source as a new multi-frame file and keeps it in
@@ -667,8 +667,10 @@ namespace ScannerImage
                 }
                 else
                 {
-                    // append source TIFF page to the Bitmap page set
-                    Image img = Image.FromFile(srcfileName);
+                    // append source TIFF page to the Bitmap page set; only the first page's bitmap
+                    // stays open, as m_tiff, and each appended page is released once written
+                    bmp.Dispose();
+                    using Image img = Image.FromFile(srcfileName);
 
                     // -- configure Encoder for SaveAdd to write new page to stream --
                     EncoderParameters encParams = new EncoderParameters(2);
