@@ -1083,7 +1083,7 @@ namespace ScannerImage
 
         }
 
-        public void AddTiffPage(Bitmap bitmap, string targetfileName)
+        public bool AddTiffPage(Bitmap bitmap, string targetfileName)
         {
             try
             {
@@ -1098,7 +1098,7 @@ namespace ScannerImage
                 EncoderParameters myEncoderParameters = new EncoderParameters(2);           
                 // FrameDimensionPage appends the bitmap as a new page of the file opened by
                 // MakeFirstTiffPage or MakeTiffImage. Calling this before one of those leaves
-                // m_tiff null, and the resulting exception is only logged.
+                // m_tiff null; that and any other failure is logged and returns false.
                 EncoderParameter myEncoderParameter = new EncoderParameter(Encoder.SaveFlag, (long)EncoderValue.FrameDimensionPage);
                 EncoderParameter myEncoderParameter2 = new EncoderParameter(Encoder.Compression, (long)System.Drawing.Imaging.EncoderValue.CompressionLZW);
                     myEncoderParameters.Param[0] = myEncoderParameter2;
@@ -1107,12 +1107,14 @@ namespace ScannerImage
                     m_tiff.SaveAdd(newBitmap, myEncoderParameters);
                     myEncoderParameter.Dispose();
                 myEncoderParameters.Dispose();
+                return true;
             }
             catch (OutOfMemoryException ex)
-            { System.Diagnostics.Debug.WriteLine(ex.ToString()); }
+            { System.Diagnostics.Debug.WriteLine(ex.ToString()); return false; }
             catch (Exception ex)
             { 
                 System.Diagnostics.Debug.WriteLine(ex.ToString()); 
+                return false;
             }
         }
         public void EndTiffImage()
