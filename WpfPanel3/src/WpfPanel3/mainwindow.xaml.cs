@@ -2483,29 +2483,26 @@ namespace WpfPanel3
                         while (true)
                         {
                             // A closed pipe (null) ends the transfer as the finish line does.
-                            temp = sr.ReadLine() ?? "ImageTransferFinished";
-                            if (temp != null)
+                            temp = sr.ReadLine();
+                            Debug.WriteLine("[ScanUI ImageTranfer Server] {0}: {1}", DateTime.Now, temp);
+                            if (temp == null || temp == "ImageTransferFinished")
                             {
-                                Debug.WriteLine("[ScanUI ImageTranfer Server] {0}: {1}", DateTime.Now, temp);
-                                if (temp == "ImageTransferFinished")
+                                Prescan.scanningDlg.ScanningDlgClose();
+                                // This runs on the pipe thread, hence the volatile flag and
+                                // the dispatcher call for the buttons. These two places and
+                                // the SCANERROR branch are the only shown paths that end the
+                                // scanning state.
+                                m_isScanning = false;
+                                Dispatcher.BeginInvoke(new Action(() =>
                                 {
-                                    Prescan.scanningDlg.ScanningDlgClose();
-                                    // This runs on the pipe thread, hence the volatile flag and
-                                    // the dispatcher call for the buttons. These two places and
-                                    // the SCANERROR branch are the only shown paths that end the
-                                    // scanning state.
-                                    m_isScanning = false;
-                                    Dispatcher.BeginInvoke(new Action(() =>
-                                    {
-                                        Button_Scan.IsEnabled = true;
-                                        Button_Preview.IsEnabled = true;
-                                    }));
-                                    sr.Close();
-                                    sr.Dispose();
-                                    break;
-                                }
-                                temp = null;
+                                    Button_Scan.IsEnabled = true;
+                                    Button_Preview.IsEnabled = true;
+                                }));
+                                sr.Close();
+                                sr.Dispose();
+                                break;
                             }
+                            temp = null;
                             Thread.Sleep(200);
                             Debug.WriteLine("[ScanUI ImageTranfer Server] Pipe {0}: {1}", DateTime.Now, temp);
                         }
